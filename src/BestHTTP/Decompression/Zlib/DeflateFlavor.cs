@@ -1,0 +1,9 @@
+namespace BestHTTP.Decompression.Zlib
+{
+	internal enum DeflateFlavor
+	{
+		Store,
+		Fast,
+		Slow
+	}
+}

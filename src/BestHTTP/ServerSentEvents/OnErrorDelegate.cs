@@ -1,0 +1,7 @@
+namespace BestHTTP.ServerSentEvents
+{
+	/// <summary>
+	/// The error arrives as a string, not as an Exception.
+	/// </summary>
+	public delegate void OnErrorDelegate(EventSource eventSource, string error);
+}

@@ -1,0 +1,23 @@
+using BestHTTP.SignalR;
+using BestHTTP.SignalR.Messages;
+
+namespace BestHTTP.SignalR.Hubs
+{
+	public interface IHub
+	{
+		Connection Connection { get; set; }
+
+		bool Call(ClientMessage msg);
+
+		/// <summary>
+		/// This takes a ulong, the same type as IHubMessage.InvocationId.
+		/// </summary>
+		bool HasSentMessageId(ulong id);
+
+		void Close();
+
+		void OnMethod(MethodCallMessage msg);
+
+		void OnMessage(IServerMessage msg);
+	}
+}

@@ -1,0 +1,7 @@
+namespace BestHTTP.SignalR.Messages
+{
+	public interface IHubMessage
+	{
+		ulong InvocationId { get; }
+	}
+}

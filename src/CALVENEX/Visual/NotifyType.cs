@@ -1,0 +1,13 @@
+namespace CALVENEX.Visual
+{
+	public enum NotifyType
+	{
+		/// <summary>
+		/// std is 0, the value of an unset NotifyType.
+		/// </summary>
+		std,
+		daily,
+		reconnect,
+		inviteToTable
+	}
+}
