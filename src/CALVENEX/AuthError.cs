@@ -9,6 +9,12 @@ namespace CALVENEX {
 		public const int RepairOnServer = 7;
 		public const int Banned = 8;
 		public const int ServerFull = 9;
+		public const int ChipsLess = 10;
+		public const int WrongPlatform = 11;
+		public const int AnotherDevice = 12;
+
+		public const int none = Success, banned = Banned, minorVersion = WrongVersion, serverIsNotReady = RepairOnServer,
+			serverAuthFailed = Error, chipsLess = ChipsLess, wrongPlatform = WrongPlatform, accountLoginedAnotherDevice = AnotherDevice;
 
 		public AuthError( int value ) : base( value ) { }
 		

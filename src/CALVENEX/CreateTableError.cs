@@ -9,6 +9,9 @@ namespace CALVENEX {
 		/// Value 3 here is not HTTPError.Time; it is compared only within this class.
 		/// </summary>
 		public const int MaxTables = 3;
+		public const int NotEnough = 4;
+
+		public const int none = Success, notEnough = NotEnough;
 
 		public override string ToString() {
 			switch ( Value ) {

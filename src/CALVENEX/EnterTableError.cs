@@ -9,6 +9,11 @@ namespace CALVENEX {
 		public const int TableFull = 8;
 		public const int IncorrectPassword = 9;
 		public const int Chips = 10;
+		public const int Banned = 11;
+		public const int MinorVersion = 12;
+
+		public const int none = Success, notEnoughChips = Chips, passwordError = IncorrectPassword, alreadyInGame = InOtherTable,
+			banned = Banned, minorVersion = MinorVersion;
 
 		public EnterTableError( int value ) : base( value ) { }
 		

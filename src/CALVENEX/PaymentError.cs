@@ -6,6 +6,10 @@ namespace CALVENEX {
 		public const int StoreError = 3;
 		public const int SiteError = 4;
 		public const int UserCancelled = 5;
+		public const int NetworkError = 6;
+		public const int InitializeFailed = 7;
+
+		public const int none = Success, purchaseCanceled = UserCancelled, networkError = NetworkError, initializeFailed = InitializeFailed;
 
 		public PaymentError( int value ) : base( value ) { }
 		public override string ToString() {

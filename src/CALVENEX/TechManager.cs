@@ -224,7 +224,7 @@ namespace CALVENEX
 
                 platformStr = "ANDROID";
                 platform = Platform.Android;
-                platformType = (Application.isMobilePlatform ? PlatformType.mobile : PlatformType.browser);
+                platformType = (Application.isMobilePlatform ? PlatformType.mobile : PlatformType.pc);
                 device = Application.platform;
                 onPlay = true;
                 // "0.0" marks that no version has been stored, which means a first launch. Any

@@ -295,7 +295,7 @@ namespace CALVENEX.Chat
 		/// Only PC sends on end-edit; elsewhere the field loses focus without sending.
 		/// </summary>
 		public void OnEndEdit() {
-			if(TechManager.platformType == Platform.PC) {
+			if(TechManager.platformType == PlatformType.pc) {
 				Send();
 			}
 		}

@@ -94,31 +94,31 @@ namespace CALVENEX.Networking {
 		static ClientManager() {
 			TechManager.onAppQuit += OnAppQuit;
 			
-			client.RegisterHandler(Protocol.auth_response, OnAuthResponse);
-			client.RegisterHandler(Protocol.response_rename, OnResponseRename);
-			client.RegisterHandler(Protocol.response_status, OnResponseStatus);
-			client.RegisterHandler(Protocol.response_rooms, OnResponseRooms);
-			client.RegisterHandler(Protocol.response_leaders, OnResponseLeaders);
-			client.RegisterHandler(Protocol.response_goods, OnResponseGoods);
-			client.RegisterHandler(Protocol.response_ad_chips, OnAdChips);
-			client.RegisterHandler(Protocol.response_avatars, OnResponseAvatars);
-			client.RegisterHandler(Protocol.response_set_avatar, OnResponseSetAvatar);
-			client.RegisterHandler(Protocol.response_exchange, OnResponseExchange);
-			client.RegisterHandler(Protocol.response_purchase, OnResponsePurchase);
-			client.RegisterHandler(Protocol.response_admin_message, OnAdminMessage);
-			client.RegisterHandler(Protocol.response_achieves, OnAchieves);
-			client.RegisterHandler(Protocol.response_bonus, OnBonus);
-			client.RegisterHandler(Protocol.response_tables, OnResponseTables);
-			client.RegisterHandler(Protocol.response_create_match, OnResponseCreateMatch);
-			client.RegisterHandler(Protocol.disconnect, OnDisconnectPacket);
-			client.RegisterHandler(Protocol.response_join_match, OnResponseJoinMatch);
-			client.RegisterHandler(Protocol.request_log, OnRequestLog);
-			client.RegisterHandler(Protocol.response_chat_templates, OnResponseChatTemplates);
-			client.RegisterHandler(Protocol.response_friends, OnFriends);
-			client.RegisterHandler(Protocol.response_search_friends, OnSearchFriends);
-			client.RegisterHandler(Protocol.response_invite_to_table, OnInviteToTable);
-			client.RegisterHandler(Protocol.response_friend_unread, OnFriendUnread);
-			client.RegisterHandler(Protocol.response_ad_config, OnAdConfig);
+			client.RegisterHandler(NetworkProtocol.ResponseAuth, OnAuthResponse);
+			client.RegisterHandler(NetworkProtocol.ResponseRename, OnResponseRename);
+			client.RegisterHandler(NetworkProtocol.ResponseStatus, OnResponseStatus);
+			client.RegisterHandler(NetworkProtocol.ResponseRooms, OnResponseRooms);
+			client.RegisterHandler(NetworkProtocol.ResponseLeaders, OnResponseLeaders);
+			client.RegisterHandler(NetworkProtocol.ResponseGoods, OnResponseGoods);
+			client.RegisterHandler(NetworkProtocol.ResponseAdChips, OnAdChips);
+			client.RegisterHandler(NetworkProtocol.ResponseAvatars, OnResponseAvatars);
+			client.RegisterHandler(NetworkProtocol.ResponseSetAvatar, OnResponseSetAvatar);
+			client.RegisterHandler(NetworkProtocol.ResponseExchange, OnResponseExchange);
+			client.RegisterHandler(NetworkProtocol.ResponsePurchase, OnResponsePurchase);
+			client.RegisterHandler(NetworkProtocol.AdminMsg, OnAdminMessage);
+			client.RegisterHandler(NetworkProtocol.ResponseAchieves, OnAchieves);
+			client.RegisterHandler(NetworkProtocol.ResponseAddBonus, OnBonus);
+			client.RegisterHandler(NetworkProtocol.ResponseTables, OnResponseTables);
+			client.RegisterHandler(NetworkProtocol.ResponseCreateMatch, OnResponseCreateMatch);
+			client.RegisterHandler(NetworkProtocol.Disconnect, OnDisconnectPacket);
+			client.RegisterHandler(NetworkProtocol.ResponseJoinMatch, OnResponseJoinMatch);
+			client.RegisterHandler(NetworkProtocol.RequestLog, OnRequestLog);
+			client.RegisterHandler(NetworkProtocol.ResponseChatTemplates, OnResponseChatTemplates);
+			client.RegisterHandler(NetworkProtocol.ResponseFriends, OnFriends);
+			client.RegisterHandler(NetworkProtocol.ResponseSearchFriend, OnSearchFriends);
+			client.RegisterHandler(NetworkProtocol.ResponseInviteToTable, OnInviteToTable);
+			client.RegisterHandler(NetworkProtocol.ResponseFriendUnread, OnFriendUnread);
+			client.RegisterHandler(NetworkProtocol.AdConfig, OnAdConfig);
 		}
 
 		/// <summary>
@@ -128,7 +128,7 @@ namespace CALVENEX.Networking {
 		public static void JoinTable(int tableId, string password, Action<EnterTableError> onFinish) {
 			onJoinTableFinish = onFinish;
 
-			Packet packet = new Packet(Protocol.request_join_match);
+			Packet packet = new Packet(NetworkProtocol.RequestJoinMatch);
 			packet.Set("user_id", CoreManager.profile.id);
 			packet.Set("table_id", tableId);
 			packet.Set("password", password);
@@ -142,7 +142,7 @@ namespace CALVENEX.Networking {
 		public static void CreateTable(Table table, Action<CreateTableError, int, string> onFinish) {
 			onCreateTableFinish = onFinish;
 
-			Packet packet = new Packet(Protocol.request_create_match);
+			Packet packet = new Packet(NetworkProtocol.RequestCreateMatch);
 			packet.Set("user_id", CoreManager.profile.id);
 			packet.Set("suit", table.suit);
 			packet.Set("bet", table.bet);
@@ -164,7 +164,7 @@ namespace CALVENEX.Networking {
 
 		public static void RequestStatus(int userId) {
 			if (connected) {
-				Packet packet = new Packet(Protocol.request_status, "user_id", userId);
+				Packet packet = new Packet(NetworkProtocol.RequestStatus, "user_id", userId);
 				client.SendMsg(packet);
 			}
 		}
@@ -172,7 +172,7 @@ namespace CALVENEX.Networking {
 		public static void GetChatTemplates() {
 			if (connected) {
 				Logger.Log("ClientManager: sending GetChatTemplates.");
-				client.SendMsg(new Packet(Protocol.request_chat_templates));
+				client.SendMsg(new Packet(NetworkProtocol.RequestChatTemplates));
 			} else {
 				Logger.Log("ClientManager: cannot send GetChatTemplates because client not connected.");
 			}
@@ -180,13 +180,13 @@ namespace CALVENEX.Networking {
 
 		public static void GetGoods() {
 			if(connected) {
-				client.SendMsg(new Packet(Protocol.request_goods));
+				client.SendMsg(new Packet(NetworkProtocol.RequestGoods));
 			}
 		}
 
 		public static void GetFriendChat(int friendId) {
 			if(connected) {
-				Packet packet = new Packet(Protocol.request_friend_chat);
+				Packet packet = new Packet(NetworkProtocol.RequestFriendChat);
 				packet.Set("user_id", CoreManager.profile.id);
 				packet.Set("friend_id", friendId);
 				client.SendMsg(packet);
@@ -195,7 +195,7 @@ namespace CALVENEX.Networking {
 
 		public static void GetRooms() {
 			if (connected) {
-				client.SendMsg(new Packet(Protocol.request_rooms));
+				client.SendMsg(new Packet(NetworkProtocol.RequestRooms));
 			} else {
 				Logger.Log("ClientManager: cannot send GetRooms because client not connected.");
 			}
@@ -203,19 +203,19 @@ namespace CALVENEX.Networking {
 
 		public static void GetAvatars() {
 			if(connected) {
-				client.SendMsg(new Packet(Protocol.request_avatars));
+				client.SendMsg(new Packet(NetworkProtocol.RequestAvatars));
 			}
 		}
 
 		public static void GetLeaders() {
 			if(connected) {
-				client.SendMsg(new Packet(Protocol.request_leaders));
+				client.SendMsg(new Packet(NetworkProtocol.RequestLeaders));
 			}
 		}
 
 		public static void GetTables(int roomId) {
 			if (connected) {
-				Packet packet = new Packet(Protocol.request_tables);
+				Packet packet = new Packet(NetworkProtocol.RequestTables);
 				packet.Set("room_id", roomId);
 				client.SendMsg(packet);
 			}
@@ -223,7 +223,7 @@ namespace CALVENEX.Networking {
 
         public static void GetFriends() {
             if(connected) {
-                Packet packet = new Packet(Protocol.request_friends);
+                Packet packet = new Packet(NetworkProtocol.RequestFriends);
                 packet.Set("user_id", CoreManager.profile.id);
 
                 client.SendMsg(packet);
@@ -232,7 +232,7 @@ namespace CALVENEX.Networking {
 
         public static void AddFriend(int targetId) {
             if(connected) {
-                Packet packet = new Packet(Protocol.request_friend);
+                Packet packet = new Packet(NetworkProtocol.RequestAddFriend);
                 packet.Set("user_id", CoreManager.profile.id);
                 packet.Set("target_id", targetId);
 
@@ -242,7 +242,7 @@ namespace CALVENEX.Networking {
 
         public static void RemoveFriend(int friendId) {
 			if(connected) {
-				Packet packet = new Packet(Protocol.request_remove_friend);
+				Packet packet = new Packet(NetworkProtocol.RequestRemoveFriend);
 				packet.Set("user_id", CoreManager.profile.id);
 				packet.Set("friend_id", friendId);
 
@@ -252,7 +252,7 @@ namespace CALVENEX.Networking {
 
 		public static void AgreeFriend(int friendId, bool result) {
 			if(connected) {
-				Packet packet = new Packet(Protocol.request_agree_friend);
+				Packet packet = new Packet(NetworkProtocol.RequestAgreeFriend);
 				packet.Set("user_id", CoreManager.profile.id);
 				packet.Set("friend_id", friendId);
 				packet.Set("result", result);
@@ -263,7 +263,7 @@ namespace CALVENEX.Networking {
 		
 		public static void InviteFriendToTable(int friendId) {
 			if(connected) {
-				Packet packet = new Packet(Protocol.request_invite_to_table);
+				Packet packet = new Packet(NetworkProtocol.RequestInviteFriendToTable);
 				packet.Set("user_id", CoreManager.profile.id);
 				packet.Set("friend_id", friendId);
 				
@@ -273,7 +273,7 @@ namespace CALVENEX.Networking {
 		
 		public static void SearchFriends(string username) {
 			if(connected) {
-				Packet packet = new Packet(Protocol.request_search_friends);
+				Packet packet = new Packet(NetworkProtocol.RequestSearchFriend);
 				packet.Set("user_id", CoreManager.profile.id);
                 packet.Set("username", username);
 
@@ -283,7 +283,7 @@ namespace CALVENEX.Networking {
 
         public static void TryBuy(int userId, int goodId, string platform) {
 			if(connected) {
-				Packet packet = new Packet(Protocol.request_purchase);
+				Packet packet = new Packet(NetworkProtocol.RequestPurchase);
 				packet.Set("user_id", userId);
 				packet.Set("good_id", goodId);
 				packet.Set("platform", platform);
@@ -297,7 +297,7 @@ namespace CALVENEX.Networking {
         /// </summary>
         public static void SendLogs(string text, string log) {
 			if(connected) {
-				Packet packet = new Packet(Protocol.user_log);
+				Packet packet = new Packet(NetworkProtocol.ToAdmin);
 				packet.Set("user_id", CoreManager.profile.id);
 				packet.Set("text", text);
 				packet.Set("log", log);
@@ -310,7 +310,7 @@ namespace CALVENEX.Networking {
 		
 		public static void FailPurchase(int userId, int goodId, string platform, string error) {
 			if(connected) {
-				Packet packet = new Packet(Protocol.request_fail_purchase);
+				Packet packet = new Packet(NetworkProtocol.FailPurchase);
 				packet.Set("user_id", userId);
 				packet.Set("good_id", goodId);
 				packet.Set("platform", platform);
@@ -322,7 +322,7 @@ namespace CALVENEX.Networking {
 
         public static void Purchase(int userId, int goodId, string platform, string transactionId, string purchaseToken) {
             if (connected) {
-                Packet packet = new Packet(Protocol.request_try_purchase);
+                Packet packet = new Packet(NetworkProtocol.TryBuy);
                 packet.Set("user_id", userId);
                 packet.Set("good_id", goodId);
                 packet.Set("platform", platform);
@@ -335,7 +335,7 @@ namespace CALVENEX.Networking {
 
 		public static void SetEmail(string email) {
 			if (connected) {
-				Packet packet = new Packet(Protocol.request_set_email);
+				Packet packet = new Packet(NetworkProtocol.RequestSetEmail);
 				packet.Set("user_id", CoreManager.profile.id);
 				packet.Set("email", email);
 
@@ -345,7 +345,7 @@ namespace CALVENEX.Networking {
 
 		public static void AdFail(int userID, string error) {
 			if (connected) {
-				Packet packet = new Packet(Protocol.request_ad_fail_message);
+				Packet packet = new Packet(NetworkProtocol.AdFail);
 				packet.Set("user_id", userID);
 				packet.Set("message", error);
 				packet.Set("device", SystemInfo.deviceModel);
@@ -440,7 +440,7 @@ namespace CALVENEX.Networking {
 
 		public static void Exchange(int userId, long aziks) {
 			if(connected) {
-				Packet packet = new Packet(Protocol.request_exchange);
+				Packet packet = new Packet(NetworkProtocol.RequestExchange);
 				packet.Set("user_id", userId);
 				packet.Set("aziks", aziks);
 				
@@ -450,7 +450,7 @@ namespace CALVENEX.Networking {
 		
 		public static void Rename(int id, string newName) {
 			if(connected) {
-				Packet packet = new Packet(Protocol.request_rename, "name", newName);
+				Packet packet = new Packet(NetworkProtocol.RequestRename, "name", newName);
 				packet.Set("user_id", CoreManager.profile.id);
 				
 				client.SendMsg(packet);
@@ -459,7 +459,7 @@ namespace CALVENEX.Networking {
 		
 		public static void SetAvatar(int userId, string link) {
 			if(connected) {
-				Packet packet = new Packet(Protocol.request_set_avatar);
+				Packet packet = new Packet(NetworkProtocol.RequestSetAvatar);
 				packet.Set("user_id", userId);
 				packet.Set("avatar", link);
 				
@@ -469,7 +469,7 @@ namespace CALVENEX.Networking {
 		
 		public static void GetAdChips(int userId, bool click) {
 			if(connected) {
-				Packet packet = new Packet(Protocol.request_ad_chips);
+				Packet packet = new Packet(NetworkProtocol.RequestAdChips);
 				packet.Set("user_id", userId);
 				packet.Set("click", click);
 				
@@ -480,7 +480,7 @@ namespace CALVENEX.Networking {
 		public static void GetAchieves(int userId) {
 			if(connected) {
 				Logger.Log("ClientManager: sending GetAchieves.");
-				Packet packet = new Packet(Protocol.request_achieves);
+				Packet packet = new Packet(NetworkProtocol.RequestAchieves);
 				packet.Set("user_id", userId);
 				client.SendMsg(packet);
 			}
@@ -488,7 +488,7 @@ namespace CALVENEX.Networking {
 		
 		public static void GetBonus(int userId, int bonusId) {
 			if(connected) {
-				Packet packet = new Packet(Protocol.request_bonus);
+				Packet packet = new Packet(NetworkProtocol.RequestAddBonus);
 				packet.Set("user_id", userId);
 				packet.Set("bonus_id", bonusId);
 				client.SendMsg(packet);
@@ -531,6 +531,7 @@ namespace CALVENEX.Networking {
 		static void Update() {
 			CheckClientEvents();
 			CheckDisconnect();
+			Ping();
 		}
 		
 		/// <summary>
@@ -589,7 +590,7 @@ namespace CALVENEX.Networking {
 			if (reconnecting) {
 				if (success) {
 					Logger.Log("ClientManager: reconnected. Sending recon msg to server.");
-					Packet packet = new Packet(Protocol.auth);
+					Packet packet = new Packet(NetworkProtocol.RequestAuth);
 					packet.Set("game_service_id", SocialManager.userId);
 					packet.Set("version", ServiceParameters.version);
 					packet.Set("device", TechManager.device);
@@ -662,7 +663,7 @@ namespace CALVENEX.Networking {
 		/// </summary>
 		static void Ping() {
 			if(Time.time - lastPing > NetworkConfiguration.pingPeriod && client.isConnected && !client.connecting) {
-				client.SendMsg(new Packet(Protocol.ping, "user_id", CoreManager.profile.id));
+				client.SendMsg(new Packet(NetworkProtocol.Ping, "user_id", CoreManager.profile.id));
 				lastPing = Time.time;
 			}
 		}
@@ -675,7 +676,7 @@ namespace CALVENEX.Networking {
 			Logger.Log("ClientManager: auth timeout.");
 			
 			if(onAuthFinish != null) {
-				Packet packet = new Packet(Protocol.auth_response, "answer", "false");
+				Packet packet = new Packet(NetworkProtocol.ResponseAuth, "answer", "false");
 				packet.Set("message", "timeout");
 				
 				onAuthFinish(packet);

@@ -8,6 +8,8 @@ namespace CALVENEX.Visual
 		std,
 		daily,
 		reconnect,
-		inviteToTable
+		inviteToTable,
+		Common,
+		Premium
 	}
 }

@@ -39,7 +39,7 @@ namespace CALVENEX.Visual
                 itm.transform.SetParent(itemParent, false);
                 itm.transform.localScale = Vector3.one;
                 itm.gift = gifts[i];
-                itm.SwitchButton(showBuy: false);
+                itm.SwitchButton(false);
                 itm.SetPlayerId(id);
                 spawned.Add(itm);
             }
