@@ -331,13 +331,12 @@ namespace GameServer {
 			}
 			t.Pot = 0;
 			ToAll(t, P(RpcRefreshPot, "pot", t.Pot));
-			foreach (var s in inGame) {
+			foreach (var s in t.Seats.Values.Where(x => x.Joined)) {
 				s.P.GamesCount++;
 				ToAll(t, P(RpcRefreshGames, "user_id", s.P.Id, "games", s.P.GamesCount));
 				ToAll(t, P(RpcRefreshWinGames, "user_id", s.P.Id, "win_games", s.P.WinnerCount));
 				if (!s.Bot) PushStatus(s.P);
 			}
-			if (winner != null && !winner.Bot && !inGame.Contains(winner)) PushStatus(winner.P);
 			Schedule(t, NewGameDelay, () => NewRound(t));
 		}
 

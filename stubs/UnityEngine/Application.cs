@@ -33,8 +33,13 @@ namespace UnityEngine {
 
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 
+		[ThreadStatic] private static bool raising;
+
+		// As Unity, a message logged inside a handler reaches the console but not the handlers again.
 		internal static void RaiseLog(string condition, string stackTrace, LogType type) {
-			if (logMessageReceived != null) logMessageReceived(condition, stackTrace, type);
+			if (logMessageReceived == null || raising) return;
+			raising = true;
+			try { logMessageReceived(condition, stackTrace, type); } finally { raising = false; }
 		}
 	}
 
