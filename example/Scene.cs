@@ -92,7 +92,22 @@ namespace Example {
 			Set(ui, "screens", list);
 			Set(ui, "playerInfos", new[] { PlayerInfo(screens[ScreenState.rooms].transform), PlayerInfo(screens[ScreenState.play].transform) });
 			Child<TopPlayersController>(screens[ScreenState.topPlayers].transform, "TopPlayers");
+			Transform rooms = screens[ScreenState.rooms].transform;
+			Set(ui, "newInviteCircles", new[] { Child<Image>(rooms, "Invites badge").gameObject });
+			Set(ui, "newInviteTexts", new[] { Child<Text>(rooms, "Invites count") });
+			Set(ui, "newMessageCircles", new[] { Child<Image>(rooms, "Messages badge").gameObject });
+			Set(ui, "newMessageTexts", new[] { Child<Text>(rooms, "Messages count") });
+			Transform notice = screens[ScreenState.notification].transform;
+			Set(ui, "inviteTableButtons", new[] { Child<Button>(notice, "Accept invite").gameObject, Child<Button>(notice, "Decline invite").gameObject });
 			Point(Get<ChatList>(ui, "playChatList"), "chat", Get<ChatController>(ui, "chatController"));
+			// The chats' tab toggles switch their channel; the rooms' chat has no table tab.
+			foreach (string name in new[] { "chat", "chatController" }) {
+				ChatController c = Get<ChatController>(ui, name);
+				Get<Toggle>(c, "commonToggle").onValueChanged.AddListener(c.OnSwitchCommon);
+				Get<Toggle>(c, "tableToggle").onValueChanged.AddListener(c.OnSwitchTable);
+				Get<Toggle>(c, "adminToggle").onValueChanged.AddListener(c.OnSwitchAdmin);
+			}
+			Set(Get<ChatController>(ui, "chat"), "table", false);
 			Set(Get<StageMessager>(ui, "messager"), "azi", Child<Image>(canvas, "Azi"));
 			Get<RoomsVisualizer>(ui, "roomsVisualizer").onClick.AddListener(ui.OnRoomClick);
 

@@ -117,16 +117,20 @@ namespace GameServer {
 		partial void OnSeated(Table t, Profile p);
 		partial void OnUnseated(Table t, Profile p, string reason);
 
-		void InviteToTable(Session s, JObject p) {
-			var pr = s.Profile;
-			Profile friend = ProfileById((int)Num(p, "friend_id"));
-			if (pr.Table == null || friend == null || !pr.Friends.Contains(friend.Id) || !friend.Online) {
-				Say("user " + pr.Id + " cannot invite " + Num(p, "friend_id") + " (not at a table, not a friend or offline)");
-				return;
+		void InviteToTable(Session s, JObject p) { InviteToTable(s.Profile, (int)Num(p, "friend_id")); }
+
+		/// <summary>The player at a table invites a friend who is online to it (tests act for a player this way).</summary>
+		public void InviteToTable(Profile pr, int friendId) {
+			lock (Sync) {
+				Profile friend = ProfileById(friendId);
+				if (pr.Table == null || friend == null || !pr.Friends.Contains(friend.Id) || !friend.Online) {
+					Say("user " + pr.Id + " cannot invite " + friendId + " (not at a table, not a friend or offline)");
+					return;
+				}
+				pr.Table.Invited.Add(friend.Id);
+				SendTo(friend, P(Ids.ResponseInviteToTable, "friend_name", pr.Username, "friend_id", pr.Id, "table_id", pr.Table.Id,
+					"table_name", pr.Table.Name, "bet", pr.Table.Bet, "is_private", pr.Table.Private));
 			}
-			pr.Table.Invited.Add(friend.Id);
-			SendTo(friend, P(Ids.ResponseInviteToTable, "friend_name", pr.Username, "friend_id", pr.Id, "table_id", pr.Table.Id,
-				"table_name", pr.Table.Name, "bet", pr.Table.Bet, "is_private", pr.Table.Private));
 		}
 	}
 }

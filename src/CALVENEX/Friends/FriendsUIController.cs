@@ -7,8 +7,8 @@ using UnityEngine.UI;
 
 namespace CALVENEX.Friends {
 	/// <summary>
-	/// The friends screen: one pooled FriendButton per friend and per invitation, and the personal
-	/// chat with one friend.
+	/// The friends screen: one pooled FriendButton per friend, per invitation and per player found
+	/// by the search, and the personal chat with one friend.
 	/// </summary>
 	public class FriendsUIController : MonoBehaviour {
 		[SerializeField]
@@ -21,6 +21,8 @@ namespace CALVENEX.Friends {
 		private Text chatText;
 		[SerializeField]
 		private InputField messageField;
+		[SerializeField]
+		private InputField searchField;
 
 		private int chatFriendId;
 		private List<FriendButton> spawned = new List<FriendButton>();
@@ -28,6 +30,7 @@ namespace CALVENEX.Friends {
 		private void OnEnable() {
 			FriendsManager.onFriendsChanged += Refresh;
 			FriendsManager.onInvitationsChanged += Refresh;
+			FriendsManager.onSearchChanged += Refresh;
 			FriendsManager.onUnreadChanged += RefreshUnread;
 			ChatManager.onPersonalChat += RefreshChat;
 		}
@@ -35,6 +38,7 @@ namespace CALVENEX.Friends {
 		private void OnDisable() {
 			FriendsManager.onFriendsChanged -= Refresh;
 			FriendsManager.onInvitationsChanged -= Refresh;
+			FriendsManager.onSearchChanged -= Refresh;
 			FriendsManager.onUnreadChanged -= RefreshUnread;
 			ChatManager.onPersonalChat -= RefreshChat;
 		}
@@ -54,6 +58,14 @@ namespace CALVENEX.Friends {
 			chatObject.SetActive(true);
 			RefreshChat();
 			FriendsManager.ReadChat(id);
+		}
+
+		/// <summary>
+		/// Looks the typed name up among all players; the found ones are listed under the friends.
+		/// </summary>
+		public void Search() {
+			if (searchField.text.Length > 0)
+				FriendsManager.SearchFriends(searchField.text);
 		}
 
 		/// <summary>
@@ -83,6 +95,9 @@ namespace CALVENEX.Friends {
 				Spawn(f, FriendType.friend);
 			foreach (Friend f in FriendsManager.invitations)
 				Spawn(f, FriendType.invite);
+			foreach (Friend f in FriendsManager.searchResult)
+				if (!FriendsManager.IsFriend(f.id) && !FriendsManager.IsInvite(f.id))
+					Spawn(f, FriendType.search);
 			RefreshUnread();
 		}
 
