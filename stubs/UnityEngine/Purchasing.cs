@@ -8,7 +8,7 @@ namespace UnityEngine.Purchasing {
 
 	public enum PurchaseProcessingResult { Complete, Pending }
 
-	public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable, UserCancelled }
+	public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable, PaymentDeclined, UserCancelled }
 
 	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
 
@@ -99,8 +99,10 @@ namespace UnityEngine.Purchasing {
 	}
 
 	public static partial class UnityPurchasing {
-		// The store answers unpaid (the purchase fails as cancelled); only a test's own call may set this to true.
+		// The store answers unpaid (the purchase fails with unpaidReason); only a test's own call may set answersPaid
+		// to true, or unpaidReason to UserCancelled (the player closed the store's dialog).
 		public static bool answersPaid;
+		public static PurchaseFailureReason unpaidReason = PurchaseFailureReason.PaymentDeclined;
 
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder) {
 			StoreController controller = new StoreController(listener);
@@ -119,7 +121,7 @@ namespace UnityEngine.Purchasing {
 				if (product == null) {
 					listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable);
 				} else if (!answersPaid) {
-					listener.OnPurchaseFailed(product, PurchaseFailureReason.UserCancelled);
+					listener.OnPurchaseFailed(product, unpaidReason);
 				} else {
 					product.transactionID = "standin-" + (++transactions) + "-" + product.definition.storeSpecificId;
 					product.receipt = "{\"Store\":\"" + GooglePlay.Name + "\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"standin-token-" + transactions + "\"}";
