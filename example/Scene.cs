@@ -95,6 +95,7 @@ namespace Example {
 			Point(Get<ChatList>(ui, "playChatList"), "chat", Get<ChatController>(ui, "chatController"));
 			Set(Get<StageMessager>(ui, "messager"), "azi", Child<Image>(canvas, "Azi"));
 			Get<RoomsVisualizer>(ui, "roomsVisualizer").onClick.AddListener(ui.OnRoomClick);
+			Shop(Get<MainScreenShopController>(ui, "shopController"), Get<PaymentVisualizer>(ui, "paymentVisualizer"));
 
 			// Signs in as soon as it starts: after UIManager, whose Start shows the auth screen.
 			Manager<SocialManager>();
@@ -214,6 +215,25 @@ namespace Example {
 			for (int i = skip; i < parts.Length; i++) go.AddComponent(parts[i]);
 			PoolManager.Register(id, go);
 			return go;
+		}
+
+		/// The shop: its content (ShopController) follows the tabs' toggles, which MainScreenShopController sets;
+		/// the pack buttons, one per store good, each tap PaymentVisualizer.OnClick with its id.
+		static void Shop(MainScreenShopController tabs, PaymentVisualizer shop) {
+			ShopController content = Get<ShopController>(tabs, "shopController");
+			foreach (string toggle in new[] { "chipsToggle", "exchangeToggle" }) {
+				Point(content, toggle, Get<Toggle>(tabs, toggle));
+				Get<Toggle>(tabs, toggle).onValueChanged.AddListener(on => content.Refresh());
+			}
+			List<BuyItem> items = new List<BuyItem>();
+			foreach (StoreGood good in PaymentParameters.goods) {
+				BuyItem item = Child<BuyItem>(shop.transform, "Pack " + good.siteID);
+				Set(item, "_id", good.siteID);
+				int id = good.siteID;
+				Get<BuyItem.ClickEvent>(item, "onClick").AddListener(() => shop.OnClick(id));
+				items.Add(item);
+			}
+			Set(shop, "items", items.ToArray());
 		}
 
 		/// One profile panel: name, level, chips, aziks, avatar and games counter.
