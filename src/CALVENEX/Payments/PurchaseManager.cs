@@ -60,7 +60,7 @@ namespace CALVENEX.Payments {
 		/// Appends to the current profile's list, creating it when missing or unreadable.
 		/// </summary>
 		private static void AddBackup(int gId, string transactionId, string purchaseToken) {
-			Logger.Log("PurchaseManager: removing backup: goodId: " + gId + ", transactionId: " + transactionId + ".");
+			Logger.Log("PurchaseManager: adding backup: goodId: " + gId + ", transactionId: " + transactionId + ".");
 			BackupItem item = new BackupItem(gId, transactionId, purchaseToken);
 
 			string jText = PlayerPrefs.GetString(CoreManager.profile.id.ToString() + "_purchase_backup", string.Empty);
