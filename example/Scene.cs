@@ -91,6 +91,7 @@ namespace Example {
 			}
 			Set(ui, "screens", list);
 			Set(ui, "playerInfos", new[] { PlayerInfo(screens[ScreenState.rooms].transform), PlayerInfo(screens[ScreenState.play].transform) });
+			Set(ui, "bonusButtons", new[] { Child<Button>(screens[ScreenState.rooms].transform, "Bonus").gameObject });
 			Child<TopPlayersController>(screens[ScreenState.topPlayers].transform, "TopPlayers");
 			Point(Get<ChatList>(ui, "playChatList"), "chat", Get<ChatController>(ui, "chatController"));
 			Set(Get<StageMessager>(ui, "messager"), "azi", Child<Image>(canvas, "Azi"));

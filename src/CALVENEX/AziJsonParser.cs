@@ -137,9 +137,9 @@ namespace CALVENEX {
 						continue;
 					}
 					object gifts_obj = parsedJson[i]["gifts"];
-					// If "gifts" did not deserialize as a List of object, the cast gives null and
-					// the group adds nothing.
-					gifts = gifts_obj as List<object>;
+					// Newtonsoft leaves the nested list as a JArray; it is turned into dictionaries
+					// here, and anything else gives null, so the group adds nothing.
+					gifts = gifts_obj is Newtonsoft.Json.Linq.JArray array ? new List<object>( array.ToObject<List<Dictionary<string,object>>>() ) : null;
 					
 					if ( gifts != null ) {
 						Dictionary<string,object> gift;
@@ -155,6 +155,7 @@ namespace CALVENEX {
 							gf.price = gift.GetLongValue( "price" );
 							gf.time = gift.GetIntValue( "time" );
 							gf.priceAziks = gift.GetIntValue( "price_azik" );
+							gf.link = gift.GetStringValue( "link" );
 							
 							result.Add( gf );
 						}
@@ -186,6 +187,7 @@ namespace CALVENEX {
 					
 					gf.fromId = parsedJson[i].GetIntValue( "user_from_id" );
 					gf.fromName = parsedJson[i].GetStringValue( "from_name" );
+					gf.link = parsedJson[i].GetStringValue( "link" );
 					
 					result.Add( gf );
 				}

@@ -596,12 +596,23 @@ namespace CALVENEX
 
         public void CmdBuyGift(int toId, int giftId)
         {
-
+            if (isLocalPlayer)
+                ClientManager.BuyGift(CoreManager.profile.id, toId, giftId);
+            else
+                Logger.LogError("AziPlayer: trying send cmd, but not local player");
         }
 
         public void CmdBuyGiftAll(int giftId)
         {
-
+            if (isLocalPlayer)
+            {
+                Packet p = new Packet(NetworkProtocol.RequestBuyGiftAll);
+                p.Set("user_id", CoreManager.profile.id);
+                p.Set("gift_id", giftId);
+                p.Send();
+            }
+            else
+                Logger.LogError("AziPlayer: trying send cmd, but not local player");
         }
 
         public void CmdLeave()

@@ -10,8 +10,8 @@ namespace GameServer {
 		/// <summary>"achieve" (given by the server), "site", "app" or "bonus" (claimed by the client).</summary>
 		public string Type = "achieve";
 		public long Chips, Aziks;
-		/// <summary>Links are paths on this server (e.g. "/partner"), sent as full URLs.</summary>
-		public string DescriptionEng, DescriptionRus, Link = "", AndroidId = "", AppStoreLink = "", GooglePlayLink = "", AppImageLink = "";
+		/// <summary>Links are paths on this server (e.g. "/partner"), sent as full URLs; the icon (link) is /images/achieve<id>.png.</summary>
+		public string DescriptionEng, DescriptionRus, AndroidId = "", AppStoreLink = "", GooglePlayLink = "", AppImageLink = "";
 	}
 
 	public class GiftItem {
@@ -43,7 +43,7 @@ namespace GameServer {
 				new Achievement { Id = AchieveFirstSignIn, Chips = 1000, DescriptionEng = "first sign-in", DescriptionRus = "первый вход" },
 				new Achievement { Id = AchieveEmail, Chips = 2000, DescriptionEng = "e-mail given", DescriptionRus = "указан e-mail" },
 				new Achievement { Id = AchieveAvatar, Chips = 500, DescriptionEng = "avatar chosen", DescriptionRus = "выбран аватар" },
-				new Achievement { Id = 101, Type = "site", Chips = 1000, Link = "/", DescriptionEng = "visit our site", DescriptionRus = "посетите наш сайт" },
+				new Achievement { Id = 101, Type = "site", Chips = 1000, DescriptionEng = "visit our site", DescriptionRus = "посетите наш сайт" },
 				new Achievement { Id = 201, Type = "app", Aziks = 20, AndroidId = "com.example.partner", GooglePlayLink = "/partner",
 					AppStoreLink = "/partner", AppImageLink = "/avatars/2.png", DescriptionEng = "Partner game", DescriptionRus = "Игра партнёра" },
 				new Achievement { Id = 301, Type = "bonus", Aziks = 5, DescriptionEng = "welcome bonus", DescriptionRus = "приветственный бонус" }
@@ -51,7 +51,7 @@ namespace GameServer {
 			On(Ids.RequestAchieves, (s, p) => SendAchieves(s.Profile, true));
 			On(Ids.RequestAddBonus, AddBonus);
 			On(Ids.RequestAllGifts, (s, p) => s.Send(P(Ids.ResponseAllGifts, "gifts", Json(GiftCatalog.GroupBy(g => g.CategoryId).Select(c => new {
-				id = c.Key, gifts = c.Select(g => new { id = g.Id, cat_id = g.CategoryId, name = g.Name, price = g.Price, time = g.Hours, price_azik = g.PriceAziks }) })))));
+				id = c.Key, gifts = c.Select(g => new { id = g.Id, cat_id = g.CategoryId, name = g.Name, price = g.Price, time = g.Hours, price_azik = g.PriceAziks, link = GiftImage(g.Id) }) })))));
 			On(Ids.RequestUserGifts, (s, p) => SendUserGifts(s.Profile));
 			On(Ids.RequestBuyGift, BuyGift);
 			On(Ids.RequestBuyGiftAll, BuyGiftAll);
@@ -60,6 +60,8 @@ namespace GameServer {
 
 		/// <summary>Links are kept as paths on this server's HTTP.</summary>
 		string Url(string path) { return string.IsNullOrEmpty(path) ? "" : "http://127.0.0.1:" + Port + path; }
+
+		string GiftImage(int giftId) { return Url("/images/gift" + giftId + ".png"); }
 
 		/// <summary>Gives the achievement and its reward once; false when already held or unknown.</summary>
 		bool Unlock(Profile p, int id) {
@@ -77,7 +79,7 @@ namespace GameServer {
 		void SendAchieves(Profile p, bool all) {
 			var packet = P(all ? Ids.ResponseAchieves : Ids.ResponseAddBonus, "user_achieves", Json(p.Achieves), "unread", Json(p.UnreadAchieves));
 			if (all) packet["all_achieves"] = Json(Achievements.Select(a => new { id = a.Id, type = a.Type, chips = a.Chips, aziks = a.Aziks,
-				link = Url(a.Link), description_eng = a.DescriptionEng, description_rus = a.DescriptionRus, android_id = a.AndroidId,
+				link = Url("/images/achieve" + a.Id + ".png"), description_eng = a.DescriptionEng, description_rus = a.DescriptionRus, android_id = a.AndroidId,
 				app_store_link = Url(a.AppStoreLink), google_play_link = Url(a.GooglePlayLink), app_image_link = Url(a.AppImageLink) }));
 			SendTo(p, packet);
 			p.UnreadAchieves.Clear();
@@ -95,7 +97,7 @@ namespace GameServer {
 		void SendUserGifts(Profile p) {
 			p.Gifts.RemoveAll(g => g.Until <= Now);
 			SendTo(p, P(Ids.ResponseUserGifts, "user_id", p.Id, "gifts", Json(p.Gifts.Select(g => new { id = g.Id, gift_id = g.GiftId, name = g.Name,
-				difference = (g.Until - Now) / 3600.0, user_from_id = g.FromId, from_name = g.FromName }))));
+				difference = (g.Until - Now) / 3600.0, user_from_id = g.FromId, from_name = g.FromName, link = GiftImage(g.GiftId) }))));
 		}
 
 		/// <summary>Charges count times the gift's price; null when paid, else the refusal.</summary>
@@ -118,7 +120,7 @@ namespace GameServer {
 			var pr = s.Profile;
 			int giftId = (int)Num(p, "gift_id");
 			int toId = (int)Num(p, "to_user_id");
-			Profile to = toId == 0 ? pr : ProfileById(toId);
+			Profile to = toId == 0 ? pr : ProfileById(toId) ?? (pr.Table == null ? null : pr.Table.Players.FirstOrDefault(x => x.Id == toId));
 			GiftItem g = GiftCatalog.FirstOrDefault(x => x.Id == giftId);
 			string error = to == null ? "unknown player" : Pay(pr, g, 1);
 			if (error == null) Give(pr, to, g);

@@ -187,7 +187,7 @@ namespace GameServer {
 			Say("#" + s.Number + " socket closed");
 		}
 
-		// ------------------------------ HTTP: avatar images ------------------------------
+		// ------------------------------ HTTP: avatar, gift and achievement images ------------------------------
 		void ServeHttp(HttpListenerContext ctx) {
 			try {
 				string path = ctx.Request.Url.AbsolutePath;
@@ -195,6 +195,12 @@ namespace GameServer {
 				if (ctx.Request.HttpMethod == "GET" && path.StartsWith("/avatars/") && path.EndsWith(".png")
 					&& int.TryParse(path.Substring(9, path.Length - 13), out n) && n >= 1 && n <= AvatarCount) {
 					byte[] png = Png(64, 64, (byte)(40 * n % 256), (byte)(90 + 20 * n % 160), (byte)(200 - 15 * n % 200));
+					ctx.Response.ContentType = "image/png";
+					ctx.Response.ContentLength64 = png.Length;
+					ctx.Response.OutputStream.Write(png, 0, png.Length);
+				} else if (ctx.Request.HttpMethod == "GET" && path.StartsWith("/images/") && path.EndsWith(".png")) {
+					int h = path.GetHashCode() & 0xFFFFFF;
+					byte[] png = Png(64, 64, (byte)(h >> 16), (byte)(h >> 8), (byte)h);
 					ctx.Response.ContentType = "image/png";
 					ctx.Response.ContentLength64 = png.Length;
 					ctx.Response.OutputStream.Write(png, 0, png.Length);

@@ -119,6 +119,11 @@ namespace CALVENEX.Networking {
 			client.RegisterHandler(NetworkProtocol.ResponseInviteToTable, OnInviteToTable);
 			client.RegisterHandler(NetworkProtocol.ResponseFriendUnread, OnFriendUnread);
 			client.RegisterHandler(NetworkProtocol.AdConfig, OnAdConfig);
+			client.RegisterHandler(NetworkProtocol.ResponseAllGifts, OnGifts);
+			client.RegisterHandler(NetworkProtocol.ResponseUserGifts, OnUserGifts);
+			client.RegisterHandler(NetworkProtocol.ResponseBuyGift, OnResponseBuyGift);
+			client.RegisterHandler(NetworkProtocol.ResponseBuyGiftAll, OnResponseBuyGift);
+			client.RegisterHandler(NetworkProtocol.ResponseRemoveGift, OnResponseRemoveGift);
 		}
 
 		/// <summary>
@@ -497,20 +502,33 @@ namespace CALVENEX.Networking {
 		
 		public static void BuyGift(int fromUserId, int toUserId, int giftId) {
 			if(connected) {
+				Packet packet = new Packet(NetworkProtocol.RequestBuyGift);
+				packet.Set("user_id", fromUserId);
+				packet.Set("to_user_id", toUserId);
+				packet.Set("gift_id", giftId);
+				client.SendMsg(packet);
 			}
 		}
 		
 		public static void RemoveGift(int userId, int giftId) {
 			if(connected) {
+				Packet packet = new Packet(NetworkProtocol.RemoveGift);
+				packet.Set("user_id", userId);
+				packet.Set("gift_id", giftId);
+				client.SendMsg(packet);
 			}
 		}
 		
 		public static void GetUserGifts(int userId) {
 			if(connected) {
+				client.SendMsg(new Packet(NetworkProtocol.RequestUserGifts, "user_id", userId));
 			}
 		}
 		
 		public static void GetGifts(int userId) {
+			if(connected) {
+				client.SendMsg(new Packet(NetworkProtocol.RequestAllGifts, "user_id", userId));
+			}
 		}
 
 		public static void RegisterHandler(int id, Action<Packet> action) {
@@ -789,9 +807,15 @@ namespace CALVENEX.Networking {
 		}
 		
 		static void OnGifts(Packet packet) {
+			if(onGifts != null) {
+				onGifts(packet.GetString("gifts"));
+			}
 		}
 		
 		static void OnUserGifts(Packet packet) {
+			if(onUserGifts != null) {
+				onUserGifts(packet.GetString("gifts"));
+			}
 		}
 		
 		static void OnResponseExchange(Packet packet) {
@@ -832,9 +856,15 @@ namespace CALVENEX.Networking {
 		}
 
 		static void OnResponseBuyGift(Packet packet) {
+			if(onBuyGift != null) {
+				onBuyGift(packet.GetInt("gift_id"), packet.GetBool("answer"));
+			}
 		}
 
 		static void OnResponseRemoveGift(Packet packet) {
+			if(onRemoveGift != null) {
+				onRemoveGift(packet.GetInt("gift_id"), packet.GetBool("answer"));
+			}
 		}
 
 		static void OnResponseJoinMatch(Packet packet) {

@@ -138,9 +138,15 @@ namespace CALVENEX.Visual
             if (player != null && AziPlayer.localPlayer != null)
             {
                 if (local)
+                {
                     Logger.Log("PlayScreenProfileController: buy gift " + item.gift + " to all.");
+                    AziPlayer.localPlayer.CmdBuyGiftAll(item.gift.id);
+                }
                 else
+                {
                     Logger.Log("PlayScreenProfileController: buy gift " + item.gift + " to " + player.IdLog() + ".");
+                    AziPlayer.localPlayer.CmdBuyGift(player.id, item.gift.id);
+                }
             }
         }
 
