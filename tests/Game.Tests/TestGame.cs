@@ -63,6 +63,8 @@ namespace Game.Tests
 			ClientManager.Disconnect("test restart");
 			EngineLoop.Reset();
 			CALVENEX.Achievements.AchievmentsManager.userAchieves.Clear();
+			// Images still loading when the last game stopped would never finish: a new process has none cached.
+			((System.Collections.IList)typeof(CALVENEX.AssetSystem.AssetManager).GetField("assets", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 			Fresh(typeof(ClientManager), "init");
 			Fresh(typeof(CALVENEX.SocialManager), "_authenticated");
 			Fresh(typeof(CALVENEX.SocialManager), "_authOnProcess");
