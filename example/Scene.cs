@@ -91,6 +91,7 @@ namespace Example {
 			}
 			Set(ui, "screens", list);
 			Set(ui, "playerInfos", new[] { PlayerInfo(screens[ScreenState.rooms].transform), PlayerInfo(screens[ScreenState.play].transform) });
+			Set(ui, "bonusButtons", new[] { Child<Button>(screens[ScreenState.rooms].transform, "Bonus").gameObject });
 			Child<TopPlayersController>(screens[ScreenState.topPlayers].transform, "TopPlayers");
 			Transform rooms = screens[ScreenState.rooms].transform;
 			Set(ui, "newInviteCircles", new[] { Child<Image>(rooms, "Invites badge").gameObject });
