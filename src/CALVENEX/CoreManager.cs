@@ -279,6 +279,9 @@ namespace CALVENEX {
 		static void SetTable(Table value) {
 			inTable = value != null;
 			table = value ?? new Table();
+			if (!inTable) {
+				AziPlayer.DestroyAll();
+			}
 			onTableChanged?.Invoke();
 			onTable?.Invoke();
 		}

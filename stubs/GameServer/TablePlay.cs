@@ -101,14 +101,7 @@ namespace GameServer {
 			TablePlayer s;
 			if (!t.Seats.TryGetValue(p, out s)) return;
 			t.Seats.Remove(p);
-			var gone = P(RpcDeletePlayer, "user_id", p.Id, "reason", reason);
-			ToAll(t, gone);
-			if (reason == "leave") {
-				// The client keeps the seats it was sent: the leaver is told to drop them all, and the table's cards.
-				foreach (var o in t.Seats.Values) SendTo(p, P(RpcDeletePlayer, "user_id", o.P.Id, "reason", reason));
-				SendTo(p, gone);
-				SendTo(p, DeckPacket(new int[0]));
-			}
+			ToAll(t, P(RpcDeletePlayer, "user_id", p.Id, "reason", reason));
 			if (!t.Seats.Values.Any(x => !x.Bot)) {
 				Cancel(t);
 				foreach (var b in t.Seats.Keys.ToList()) { t.Players.Remove(b); b.Table = null; }
