@@ -61,6 +61,7 @@ namespace Game.Tests
 		static void Restart()
 		{
 			ClientManager.Disconnect("test restart");
+			CALVENEX.AziPlayer.DestroyAll();
 			EngineLoop.Reset();
 			CALVENEX.Achievements.AchievmentsManager.userAchieves.Clear();
 			Fresh(typeof(ClientManager), "init");
