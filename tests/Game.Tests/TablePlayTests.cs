@@ -132,8 +132,7 @@ namespace Game.Tests
 				Tap("Crowded");
 				TestGame.Run(() => Scene.state == ScreenState.error);
 				Assert.Equal(LanguageManager.GetString(61), Scene.Describe().Replace("[screen error] ", ""));
-				Assert.True(TestGame.ServerSaid("not free places") || crowded.Players.Count == 2);
-				Assert.DoesNotContain(me, crowded.Players);
+				Assert.Equal(2, crowded.Players.Count);
 				Assert.False(CoreManager.inTable);
 			} finally {
 				Done();
