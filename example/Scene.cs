@@ -90,7 +90,8 @@ namespace Example {
 				list[(int)s] = new ScreenObject { state = s, group = group };
 			}
 			Set(ui, "screens", list);
-			Set(ui, "playerInfos", new[] { PlayerInfo(screens[ScreenState.rooms].transform), PlayerInfo(screens[ScreenState.play].transform) });
+			Set(ui, "playerInfos", new[] { PlayerInfo(screens[ScreenState.rooms].transform), PlayerInfo(screens[ScreenState.play].transform), PlayerInfo(screens[ScreenState.profile].transform) });
+			foreach (string f in new[] { "musicToggle", "soundToggle", "vibroToggle" }) Set(ui, f, new[] { Child<Toggle>(canvas, f) });
 			Child<TopPlayersController>(screens[ScreenState.topPlayers].transform, "TopPlayers");
 			Point(Get<ChatList>(ui, "playChatList"), "chat", Get<ChatController>(ui, "chatController"));
 			Set(Get<StageMessager>(ui, "messager"), "azi", Child<Image>(canvas, "Azi"));
