@@ -90,7 +90,12 @@ namespace Example {
 				list[(int)s] = new ScreenObject { state = s, group = group };
 			}
 			Set(ui, "screens", list);
-			Set(ui, "playerInfos", new[] { PlayerInfo(screens[ScreenState.rooms].transform), PlayerInfo(screens[ScreenState.play].transform), PlayerInfo(screens[ScreenState.profile].transform) });
+			PlayerUIInfo profile = PlayerInfo(screens[ScreenState.profile].transform);
+			Set(ui, "playerInfos", new[] { PlayerInfo(screens[ScreenState.rooms].transform), PlayerInfo(screens[ScreenState.play].transform), profile });
+			PlayScreenProfileController tableProfile = Get<PlayScreenProfileController>(ui, "playProfileController");
+			tableProfile.transform.SetParent(screens[ScreenState.profile].transform, false);
+			Point(tableProfile, "chipsText", profile.chipsText);
+			Point(tableProfile, "aziksText", profile.azikiText);
 			foreach (string f in new[] { "musicToggle", "soundToggle", "vibroToggle" }) Set(ui, f, new[] { Child<Toggle>(canvas, f) });
 			Child<TopPlayersController>(screens[ScreenState.topPlayers].transform, "TopPlayers");
 			Point(Get<ChatList>(ui, "playChatList"), "chat", Get<ChatController>(ui, "chatController"));

@@ -152,6 +152,42 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ProfileOfAPlayerAtTheTableShowsTheirNameLevelGamesAndWins()
+		{
+			TestGame.Start("guest");
+			lock (TestGame.server.Sync) TestGame.server.Tables.Add(new GameServer.Table { Id = 9101, RoomId = 1, Name = "Seen", Bet = 100, MaxPlayers = 2 });
+			Scene.ui.OnRoomClick(CoreManager.rooms.Find(r => r.id == 1));
+			TestGame.Run(() => Scene.Describe().Contains("[Seen bet"));
+			Scene.Get<System.Collections.Generic.List<TableButton>>(Scene.Get<TablesVisualizer>(Scene.ui, "tablesVisualizer"), "spawned")
+				.Find(b => Scene.Get<Text>(b, "tableNameText").text == "Seen").OnClick();
+			TestGame.Run(() => Scene.state == ScreenState.play && AziPlayer.localPlayer != null);
+			try {
+				Scene.ui.Join();
+				TestGame.Run(() => AziPlayer.allPlayers.Exists(p => p != AziPlayer.localPlayer && p.username.StartsWith("Bot")));
+				AziPlayer bot = AziPlayer.allPlayers.Find(p => p != AziPlayer.localPlayer);
+				PlayScreenProfileController panel = Scene.Get<PlayScreenProfileController>(Scene.ui, "playProfileController");
+
+				UIManager.OpenProfile(bot, false, true, false);
+				Assert.Equal(ScreenState.profile, Scene.state);
+				Assert.Equal(bot.username, Scene.Get<Text>(panel, "playerName").text);
+				Assert.Equal(bot.level.ToString(), Scene.Get<Text>(panel, "level").text);
+				Assert.Equal(bot.games + " / " + bot.winGames, Scene.Get<Text>(panel, "winText").text);
+				Assert.False(Scene.Get<Text>(panel, "chipsText").enabled);
+				Scene.ui.Back();
+				Assert.Equal(ScreenState.play, Scene.state);
+
+				UIManager.OpenProfile(AziPlayer.localPlayer, true, true, true);
+				Assert.Equal(LanguageManager.GetString(177), Scene.Get<Text>(panel, "playerName").text);
+				Assert.True(Scene.Get<Text>(panel, "chipsText").enabled);
+				Assert.Equal(CoreManager.profile.chips.LongToStr(), Scene.Get<Text>(panel, "chipsText").text);
+				Scene.ui.Back();
+			} finally {
+				Scene.ui.Leave();
+				lock (TestGame.server.Sync) TestGame.server.Tables.RemoveAll(t => t.Id == 9101);
+			}
+		}
+
+		[Fact]
 		public void SettingsKeepTheirValuesAcrossARestart()
 		{
 			TestGame.Start("tuner");

@@ -78,6 +78,8 @@ namespace CALVENEX.Visual
 
         [SerializeField] private MainScreenProfileController profileController;
 
+        [SerializeField] private PlayScreenProfileController playProfileController;
+
         [SerializeField] private PlayerUIInfo[] playerInfos;
 
         [SerializeField] private RoomsVisualizer roomsVisualizer;
@@ -630,7 +632,7 @@ namespace CALVENEX.Visual
 
         public static void OpenProfile(AziPlayer player, bool local, bool enableShop, bool firstUser)
         {
-            instance.profileController.Open(player, local, enableShop, firstUser);
+            instance.playProfileController.Open(player, local, enableShop, firstUser);
             instance.SetState(ScreenState.profile);
         }
 
