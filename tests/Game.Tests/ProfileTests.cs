@@ -99,6 +99,8 @@ namespace Game.Tests
 			string link = "http://127.0.0.1:" + TestGame.server.Port + "/avatars/3.png";
 			TestGame.Run(() => TestGame.server.FindProfile("painter").Avatar == link && CoreManager.profile.avatar == link);
 			TestGame.Run(() => Info(2).playerAvatar.sprite != null && Info(2).playerAvatar.sprite == AssetManager.GetSpriteLink(link));
+			TestGame.Run(() => Scene.state == ScreenState.notification && Shown("notificationText").Contains("avatar chosen"));
+			Scene.ui.OkNotify();
 
 			string bad = "http://127.0.0.1:" + TestGame.server.Port + "/nothing/here.png";
 			AssetSprite asset = AssetManager.GetAssetSpriteLink(bad);
@@ -199,6 +201,8 @@ namespace Game.Tests
 				Scene.ui.OnRusToggleChanged();
 				Assert.Equal(Language.russian, LanguageManager.currentLanguage);
 
+				LanguageManager.currentLanguage = Language.english; // a new process reads it afresh
+				PlayerPrefs.Reload();
 				TestGame.Start("tuner");
 				Assert.False(Scene.Get<Toggle[]>(Scene.ui, "musicToggle")[0].isOn);
 				Assert.False(Scene.Get<Toggle[]>(Scene.ui, "soundToggle")[0].isOn);
@@ -213,6 +217,8 @@ namespace Game.Tests
 				Scene.ui.SwitchVibro(false);
 				Scene.Get<Toggle>(Scene.ui, "engToggle").isOn = true;
 				Scene.ui.OnEngToggleChanged();
+				LanguageManager.currentLanguage = Language.russian;
+				PlayerPrefs.Reload();
 				TestGame.Start("tuner");
 				Assert.True(Scene.Get<Toggle[]>(Scene.ui, "musicToggle")[0].isOn);
 				Assert.False(Scene.Get<Toggle[]>(Scene.ui, "vibroToggle")[0].isOn);
