@@ -90,7 +90,13 @@ namespace Example {
 				list[(int)s] = new ScreenObject { state = s, group = group };
 			}
 			Set(ui, "screens", list);
-			Set(ui, "playerInfos", new[] { PlayerInfo(screens[ScreenState.rooms].transform), PlayerInfo(screens[ScreenState.play].transform) });
+			PlayerUIInfo profile = PlayerInfo(screens[ScreenState.profile].transform);
+			Set(ui, "playerInfos", new[] { PlayerInfo(screens[ScreenState.rooms].transform), PlayerInfo(screens[ScreenState.play].transform), profile });
+			PlayScreenProfileController tableProfile = Get<PlayScreenProfileController>(ui, "playProfileController");
+			tableProfile.transform.SetParent(screens[ScreenState.profile].transform, false);
+			Point(tableProfile, "chipsText", profile.chipsText);
+			Point(tableProfile, "aziksText", profile.azikiText);
+			foreach (string f in new[] { "musicToggle", "soundToggle", "vibroToggle" }) Set(ui, f, new[] { Child<Toggle>(canvas, f) });
 			Set(ui, "bonusButtons", new[] { Child<Button>(screens[ScreenState.rooms].transform, "Bonus").gameObject });
 			Child<TopPlayersController>(screens[ScreenState.topPlayers].transform, "TopPlayers");
 			Transform rooms = screens[ScreenState.rooms].transform;

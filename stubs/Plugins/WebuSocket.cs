@@ -43,6 +43,7 @@ namespace WebuSocketCore {
 			OnPinged = onPinged;
 			OnClosed = onClosed;
 			OnError = onError;
+			PluginSupport.PluginRunner.Ensure();
 			Task.Run( () => Run( new Uri( url ) ) );
 		}
 
@@ -97,7 +98,8 @@ namespace WebuSocketCore {
 			if( closing ) {
 				return;
 			}
-			OnConnected?.Invoke();
+			// On the main thread's next frame: by then the caller holds this socket, however fast the connect was.
+			PluginSupport.PluginRunner.Post( () => { if( !closing ) OnConnected?.Invoke(); } );
 
 			byte[] buffer = new byte[bufferSize];
 			List<byte> message = new List<byte>();

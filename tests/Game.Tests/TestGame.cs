@@ -60,8 +60,14 @@ namespace Game.Tests
 
 		static void Restart()
 		{
+			// The old game leaves its table and signs out; what its socket had queued goes with the process.
+			while (CALVENEX.CoreManager.inTable || CALVENEX.CoreManager.inAccount) {
+				CALVENEX.CoreManager.Leave("test restart");
+			}
 			ClientManager.Disconnect("test restart");
-			CALVENEX.AziPlayer.DestroyAll();
+			var client = (Client)typeof(ClientManager).GetField("client", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+			while (client.packets.Count > 0) client.packets.Dequeue();
+			while (client.events.Count > 0) client.events.Dequeue();
 			EngineLoop.Reset();
 			CALVENEX.Achievements.AchievmentsManager.userAchieves.Clear();
 			// Images still loading when the last game stopped would never finish: a new process has none cached.
