@@ -87,9 +87,10 @@ namespace Game.Tests
 		public void TopPlayersListTheServersLeaders()
 		{
 			TestGame.Start("frank");
+			GameServer.Profile frank = TestGame.server.FindProfile("frank");
+			lock (TestGame.server.Sync) frank.Chips = 50000000000;
 			Scene.ui.OpenTopPlayersScreen();
-			string name = TestGame.server.FindProfile("frank").Username;
-			TestGame.Run(() => Scene.Describe().Contains(". " + name + " "));
+			TestGame.Run(() => Scene.Describe().Contains("[1. " + frank.Username + " "));
 			Assert.Equal(ScreenState.topPlayers, Scene.state);
 		}
 
