@@ -89,6 +89,7 @@ namespace Game.Tests
 			TestGame.Start("frank");
 			GameServer.Profile frank = TestGame.server.FindProfile("frank");
 			lock (TestGame.server.Sync) frank.Chips = 50000000000;
+			TestGame.Start("frank");
 			Scene.ui.OpenTopPlayersScreen();
 			TestGame.Run(() => Scene.Describe().Contains("[1. " + frank.Username + " "));
 			Assert.Equal(ScreenState.topPlayers, Scene.state);
