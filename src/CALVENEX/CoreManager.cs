@@ -105,14 +105,7 @@ namespace CALVENEX {
 				loadStage = LoadingAction.auth;
 				onAuthProgress?.Invoke(0.5f);
 
-				Packet packet = new Packet(NetworkProtocol.RequestAuth);
-				packet.Set("game_service_id", SocialManager.userId);
-				packet.Set("version", ServiceParameters.version);
-				packet.Set("device", TechManager.device);
-				packet.Set("email", SocialManager.userEmail);
-				packet.Set("lang", SimpleLocalizator.LanguageManager.currentLanguage);
-				packet.Set("reconnect", false);
-				ClientManager.Auth(packet, delegate(Packet answer) { OnAuth(answer, onFinish); });
+				ClientManager.Auth(ClientManager.AuthPacket(false), delegate(Packet answer) { OnAuth(answer, onFinish); });
 			});
 		}
 

@@ -608,14 +608,7 @@ namespace CALVENEX.Networking {
 			if (reconnecting) {
 				if (success) {
 					Logger.Log("ClientManager: reconnected. Sending recon msg to server.");
-					Packet packet = new Packet(NetworkProtocol.RequestAuth);
-					packet.Set("game_service_id", SocialManager.userId);
-					packet.Set("version", ServiceParameters.version);
-					packet.Set("device", TechManager.device);
-					packet.Set("email", SocialManager.userEmail);
-					packet.Set("lang", SimpleLocalizator.LanguageManager.currentLanguage);
-                    packet.Set("reconnect", true);
-					client.SendMsg(packet);
+					client.SendMsg(AuthPacket(true));
                 } else {
 					// Failures retry immediately until reconnectTime has elapsed since the
 					// disconnect. For example, with reconnectTime 30, a failure at 31s hands off
@@ -658,6 +651,20 @@ namespace CALVENEX.Networking {
 				Logger.Log("ClientManager: auto-reconnecting...");
 				Reconnect();
 			}
+		}
+
+		/// <summary>
+		/// The auth packet, for the first sign-in (CoreManager.Auth) and after a reconnect.
+		/// </summary>
+		public static Packet AuthPacket(bool reconnect) {
+			Packet packet = new Packet(NetworkProtocol.RequestAuth);
+			packet.Set("game_service_id", SocialManager.userId);
+			packet.Set("version", ServiceParameters.version);
+			packet.Set("device", TechManager.device);
+			packet.Set("email", SocialManager.userEmail);
+			packet.Set("lang", SimpleLocalizator.LanguageManager.currentLanguage);
+			packet.Set("reconnect", reconnect);
+			return packet;
 		}
 
 		public static void TestReconnect() {
