@@ -52,6 +52,7 @@ namespace Game.Tests
 			TestGame.Start("banned-bob", ScreenState.notification);
 			Assert.StartsWith(LanguageManager.GetString(107), Shown("notificationText"));
 			Assert.Contains(TestGame.server.BanReason, Shown("notificationText"));
+			Assert.Matches(@"\S \d\d/\d\d/\d{4} ", Shown("notificationText"));
 
 			TestGame.server.MinVersion = "9.9";
 			try {
