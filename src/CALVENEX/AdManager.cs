@@ -62,14 +62,15 @@ namespace CALVENEX
             get { return _onShowReward; }
             private set
             {
+                bool closed = _onShowReward && !value;
                 if (value != _onShowReward)
                 {
                     _onShowReward = value;
                     onReward?.Invoke();
                 }
-                // Runs on every false assignment, even when already false, so each reward close is
-                // counted exactly where it is set.
-                if (value == false)
+                // Counts only when a shown reward ad closes, so the finished and closed callbacks
+                // of one view count it once.
+                if (closed)
                 {
                     int count = GetAdCount();
                     long last = GetLastAd();

@@ -45,10 +45,10 @@ namespace CALVENEX {
 			set { instance._randomPeriod = value; }
 		}
 		/// <summary>
-		/// Always returns the Android id, whatever the platform.
+		/// The iOS id on iOS, the Android id everywhere else.
 		/// </summary>
 		public static string appodealId {
-			get { return instance._appodealAndroidId; }
+			get { return Application.platform == RuntimePlatform.IPhonePlayer ? instance._appodealIosId : instance._appodealAndroidId; }
 		}
 
 		static AdParameters _instance;

@@ -25,11 +25,11 @@ namespace CALVENEX
         }
 
         /// <summary>
-        /// Always returns the Android store link; the iOS link is stored but never read here.
+        /// The App Store link on iOS, the Google Play link everywhere else.
         /// </summary>
         public string url
         {
-            get { return androidUrl; }
+            get { return Application.platform == RuntimePlatform.IPhonePlayer ? iOSUrl : androidUrl; }
         }
 
         public override string ToString()

@@ -191,12 +191,12 @@ namespace CALVENEX
         }
 
         /// <summary>
-        /// The writer is shared and static, so destroying any instance closes it. The next Write
-        /// then creates a new file.
+        /// The writer is shared and static, so only the singleton closes it; a destroyed duplicate
+        /// leaves it open. The next Write after that creates a new file.
         /// </summary>
         void OnDestroy()
         {
-            if (writer != null)
+            if (_instance == this && writer != null)
             {
                 writer.Close();
                 writer.Dispose();

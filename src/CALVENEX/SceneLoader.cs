@@ -36,10 +36,11 @@ namespace CALVENEX
                         onSceneLoaded(sceneToLoad);
                     if (onLoadFinishCallback != null)
                     {
-                        onLoadFinishCallback();
-                        // The callback runs once, then is cleared so a later load does not repeat
-                        // it.
+                        // The callback is cleared before it runs, so a later load does not repeat
+                        // it and a load that it starts keeps its own callback.
+                        Action callback = onLoadFinishCallback;
                         onLoadFinishCallback = null;
+                        callback();
                     }
                 }
             }
@@ -92,7 +93,7 @@ namespace CALVENEX
 
                 CoreManager.loadStage = LoadingAction.clearMemory;
                 Logger.Log("SceneLoader: starting unload assets and garbage collect.");
-                Resources.UnloadUnusedAssets();
+                yield return Resources.UnloadUnusedAssets();
                 System.GC.Collect();
             }
 

@@ -214,6 +214,12 @@ namespace CALVENEX
                                             userEmail = email;
                                             hasEmail = true;
                                         }
+                                        else
+                                        {
+                                            // The stored email belongs to the previous account.
+                                            userEmail = string.Empty;
+                                            hasEmail = false;
+                                        }
 
                                         authOnProcess = false;
                                         authenticated = x;
@@ -248,10 +254,9 @@ namespace CALVENEX
                                 }
                             }
 
-                            // On Android a success has already finished in the branches above.
-                            // This path handles failures, and successes on other platforms, where
-                            // onAuth and onFinish could otherwise fire twice.
-                            if (!x || Application.platform != RuntimePlatform.Android)
+                            // A success has already finished in the branches above, on every
+                            // platform; this path handles failures.
+                            if (!x)
                             {
                                 string log = (x ? "platform isn't Android" : "false auth");
                                 Logger.Log("SocialManager: " + log + ". Local user authenticated: " + Social.localUser.authenticated + ", local user id: " + Social.localUser.id + ", local username: " + Social.localUser.userName

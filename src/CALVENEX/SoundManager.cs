@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using CALVENEX.Chat;
 
 /*
  * Этот класс считывает настройки отключения звука и музыки.
@@ -120,6 +121,8 @@ namespace CALVENEX
                 PlayEventManager.onCardSelectedByPlayer += OnCardSelectedByPlayer;
                 CoreManager.onTable += OnTable;
                 CoreManager.onAccount += OnAccount;
+                ChatManager.onCommonMessage += OnGlobalChatMessageReceived;
+                ChatManager.onTableMessage += OnTableChatMessageReceived;
 
                 RefreshSoundSettings();
 
@@ -167,6 +170,7 @@ namespace CALVENEX
 
         /// <summary>
         /// Runs for duplicate instances too. Removing a handler that was never added does nothing.
+        /// The first instance gives up its place, so enabling it again subscribes it again.
         /// </summary>
         void OnDisable()
         {
@@ -177,6 +181,12 @@ namespace CALVENEX
             PlayEventManager.onCardSelectedByPlayer -= OnCardSelectedByPlayer;
             CoreManager.onTable -= OnTable;
             CoreManager.onAccount -= OnAccount;
+            ChatManager.onCommonMessage -= OnGlobalChatMessageReceived;
+            ChatManager.onTableMessage -= OnTableChatMessageReceived;
+            if (instance == this)
+            {
+                instance = null;
+            }
         }
 
         void OnGlobalChatMessageReceived(int sender, string msg)

@@ -231,7 +231,7 @@ namespace CALVENEX
                 // stored version differing from the current one marks the first launch after an
                 // update.
                 string launchVersion = PlayerPrefs.GetString("last_launch_version", "0.0");
-                firstLaunchAfterUpdate = !launchVersion.Equals(ServiceParameters.version);
+                firstLaunchAfterUpdate = !launchVersion.Equals(ServiceParameters.version) && !launchVersion.Equals("0.0");
                 firstLaunch = launchVersion.Equals("0.0");
                 PlayerPrefs.SetString("last_launch_version", ServiceParameters.version);
 

@@ -250,6 +250,7 @@ namespace CALVENEX.Achievements
                 // On logout the cached lists are dropped and the throttle reset, so the next login
                 // rescans at once.
                 allApps.Clear();
+                appsToInstall.Clear();
                 achieves.Clear();
                 userAchieves.Clear();
                 lastRefresh = -300f;

@@ -31,6 +31,7 @@ namespace CALVENEX.Chat
 		public static System.Action onChatTemplates = null;
 
 		public static System.Action<int, string> onTableMessage = null;
+		public static System.Action<int, string> onCommonMessage = null;
 
         void OnEnable () {
 			if(instance == null) {
@@ -53,6 +54,7 @@ namespace CALVENEX.Chat
 				ClientManager.onChatTemplates -= OnChatTemplates;
 				CoreManager.onTableChanged -= OnTableChanged;
 				CoreManager.onAccount -= OnAccount;
+				instance = null;
 			}
 		}
 
@@ -61,6 +63,7 @@ namespace CALVENEX.Chat
 				common.Clear();
 				table.Clear();
 				admin.Clear();
+				personal.Clear();
 				lastTableId = 0;
 			}
 		}
@@ -127,6 +130,11 @@ namespace CALVENEX.Chat
 							if(!common.Any(x => x.id == msg[i].id) || msg[i].id < 0) {
 								common.Add(msg[i]);
 								updated_common = true;
+
+								// As at the table, only messages under 10 seconds old are announced.
+								if(unix - msg[i].dateCreate < 10 && onCommonMessage != null) {
+									onCommonMessage(msg[i].sender, msg[i].text);
+								}
 							}
 
 							break;

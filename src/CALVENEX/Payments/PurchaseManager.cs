@@ -128,8 +128,10 @@ namespace CALVENEX.Payments {
 					// Saved before contacting the server so a crash or lost response still leaves
 					// the purchase to resend at next login.
 					AddBackup(siteID, transactionId, purchaseToken);
-					// Starts a 30-second timeout; if no matching response arrives, the user gets
-					// an error while the backup stays for resend.
+					// Starts a 30-second timeout, in place of an earlier purchase's; if no matching
+					// response arrives, the user gets an error while the backup stays for resend.
+					if (longCor != null)
+						instance.StopCoroutine(longCor);
 					longCor = instance.StartCoroutine(instance.LongPurchase());
 					ClientManager.Purchase(CoreManager.profile.id, siteID, TechManager.platformStr, transactionId, purchaseToken);
 				} else {
