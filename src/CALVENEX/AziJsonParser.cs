@@ -18,8 +18,8 @@ namespace CALVENEX {
 
 		// ---------------- User enters whole data -------------
 		public static bool ParseUnread( string json, out Dictionary<int, int> result ) {
-			// Assigned before the try so the out parameter is set on every path, but a null
-			// deserialization result is stored into it before returning false.
+			// Assigned before the try so the out parameter is set on every path; a null
+			// deserialization result is replaced by an empty dictionary before returning false.
 			result = new Dictionary<int, int>();
 			try {
 				result = JsonConvert.DeserializeObject<Dictionary<int, int>>( json );
@@ -30,6 +30,7 @@ namespace CALVENEX {
 			// The literal "null" deserializes without throwing but yields null, so this check is
 			// needed on top of the catch.
 			if ( result == null ) {
+				result = new Dictionary<int, int>();
 				return false;
 			}
 			return true;
@@ -252,7 +253,7 @@ namespace CALVENEX {
 			result = new int[]{};
 			
 			try {
-				// A "null" reply leaves result null while returning false.
+				// A "null" reply deserializes to null, which is replaced by the empty array below.
 				result = JsonConvert.DeserializeObject<int[]>( jsonString );
 				
 				if ( result != null ) {
@@ -260,6 +261,7 @@ namespace CALVENEX {
 				}
 			} catch {}
 
+			result = new int[]{};
 			return false;
 		}
 		public static bool ParseIntList( string jsonString, out List<int> result ) {

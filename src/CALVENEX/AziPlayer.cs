@@ -107,12 +107,11 @@ namespace CALVENEX
                 {
                     _giftsStr = value;
 
-                    if (isLocalPlayer && !isLocalPlayer)
-                        if(AziJsonParser.ParseUserGifts(giftsStr, out List<Gift> g))
-                        {
-                            gifts = g;
-                            if (onGiftsChanged != null) onGiftsChanged();
-                        }
+                    if(AziJsonParser.ParseUserGifts(giftsStr, out List<Gift> g))
+                    {
+                        gifts = g;
+                        if (onGiftsChanged != null) onGiftsChanged();
+                    }
                 }
             }
         }

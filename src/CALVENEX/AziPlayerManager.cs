@@ -295,8 +295,8 @@ namespace CALVENEX
             int bribes = packet.GetInt("bribes");
             bool dealer = packet.GetBool("dealer");
             bool dark = packet.GetBool("dark");
-            bool firstPlayer = packet.GetBool("firstPlayer");
-            bool initJoin = packet.GetBool("initJoin");
+            bool firstPlayer = packet.GetBool("first_player");
+            bool initJoin = packet.GetBool("init_join");
 
             AziPlayer aziPlayer = FindPlayer(userId);
 

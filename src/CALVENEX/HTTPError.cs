@@ -33,9 +33,8 @@ namespace CALVENEX {
 		public override string ToString() {
 			switch ( Value ) {
 				case Time: return "time";
-				// Generic Error is shown as "no connection", while NoConnection falls through to
-				// ErrorBase and shows "error".
-				case Error: return "no connection";
+				// Generic Error falls through to ErrorBase and shows "error".
+				case NoConnection: return "no connection";
 				
 				default: return new ErrorBase( Value ).ToString();
 			}

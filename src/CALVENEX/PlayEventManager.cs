@@ -84,9 +84,7 @@ namespace CALVENEX
 
         private void RpcRefreshTableDeck(Packet packet)
         {
-            // The key passed to GetIntArray is itself read from the packet's "cards" string, not a
-            // fixed name.
-            onTableDeckRefresh?.Invoke(Card.CardsFromIntArray(packet.GetIntArray(packet.GetString("cards"))));
+            onTableDeckRefresh?.Invoke(Card.CardsFromIntArray(packet.GetIntArray("cards")));
         }
 
         private void RpcRefreshTrump(Packet packet)

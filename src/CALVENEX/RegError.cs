@@ -19,9 +19,9 @@ namespace CALVENEX {
 		
 		protected static int ParseRegErrorToInt( string str ) {
 			str = str.ToUpper();
-			// Checked first, so any text containing "OK" or "SUCCESS" counts as success even if it
-			// also names an error.
-			if ( str.Contains( "OK" ) || str.Contains( "SUCCESS" ) ) {
+			// Checked first, so a plain "OK", or any text containing "SUCCESS", counts as success even
+			// if it also names an error.
+			if ( str.Equals( "OK" ) || str.Contains( "SUCCESS" ) ) {
 				return Success;
 			}
 			

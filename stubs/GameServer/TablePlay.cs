@@ -377,8 +377,7 @@ namespace GameServer {
 			return follow.Count > 0 ? follow : s.Hand.ToList();
 		}
 
-		/// <summary>The client's RpcRefreshTableDeck reads the name of the array field from "cards".</summary>
-		static JObject DeckPacket(int[] cards) { return P(RpcRefreshTableDeck, "cards", "table_deck", "table_deck", cards); }
+		static JObject DeckPacket(int[] cards) { return P(RpcRefreshTableDeck, "cards", cards); }
 
 		/// <summary>Others see only how many cards a player holds.</summary>
 		static int[] Cards(TablePlayer s, Profile to) { return to == s.P ? s.Hand.ToArray() : new int[s.Hand.Count]; }
@@ -396,7 +395,7 @@ namespace GameServer {
 
 		JObject PlayerInfo(Table t, TablePlayer s, Profile to) {
 			return P(RpcRefreshPlayerInfo, "user_id", s.P.Id, "pos_index", s.Pos, "bet", s.Bet, "cards", Cards(s, to), "current_player", t.Current == s,
-				"in_game", s.InGame, "bribes", s.Bribes, "dealer", t.Dealer == s, "dark", s.Dark, "firstPlayer", t.First == s && t.State == Table.Trade, "initJoin", s.Joined);
+				"in_game", s.InGame, "bribes", s.Bribes, "dealer", t.Dealer == s, "dark", s.Dark, "first_player", t.First == s && t.State == Table.Trade, "init_join", s.Joined);
 		}
 
 		/// <summary>Runs the action later under the lock; a newer Schedule or Cancel drops it.</summary>

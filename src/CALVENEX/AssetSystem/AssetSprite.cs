@@ -188,7 +188,8 @@ namespace CALVENEX.AssetSystem
                         // The 2x2 size is a placeholder. LoadImage resizes the texture to the
                         // decoded image.
                         _texture = new Texture2D(2, 2);
-                        _texture.LoadImage(bytes);
+                        if (!_texture.LoadImage(bytes))
+                            _texture = null;
                     }
 
                     if (_texture != null)
@@ -201,6 +202,7 @@ namespace CALVENEX.AssetSystem
             }
             catch(Exception e)
             {
+                loadingDisk = false;
                 Logger.Log("AssetSprite: cannot load from file: " + e);
             }
         }

@@ -218,10 +218,10 @@ namespace CALVENEX.HTTP
                 {
 					request.finished = true;
 					var response = new HTTPResponse(request.url, false, "timeout");
-					request.Finish(response);
 					// OnFinish removes the current item, so i-- keeps the next item from being
-					// skipped.
+					// skipped; it runs first, so a retry from the callback is not a duplicate.
 					OnFinish(request);
+					request.Finish(response);
 					Logger.Log("HTTPWrapper: finded BestHTTP error request: " + request.url);
 					i--;
 				}

@@ -114,7 +114,12 @@ namespace CALVENEX.Networking {
 					if( handlers.ContainsKey( id ) ) {
 						Action<Packet> action = handlers[id];
 						if( action != null ) {
-							action( packet );
+							// A failing handler loses its own packet, not the ones after it.
+							try {
+								action( packet );
+							} catch( Exception e ) {
+								Logger.LogError( "Client: handler of " + id + " failed: " + e );
+							}
 						}
 					}
 				}
