@@ -1,5 +1,5 @@
 // Stand-in for DG.Tweening (DOTween.Sequence, Sequence, Tweener, Transform.DOLocalMoveY, loops,
-// delay); tweens advance on the engine stand-in's frames through the plugin runner (see README).
+// delay, kill); tweens advance on the engine stand-in's frames through the plugin runner (see README).
 using System;
 using System.Collections.Generic;
 using PluginSupport;
@@ -84,6 +84,12 @@ namespace DG.Tweening {
 
 		public void Pause() {
 			isPlaying = false;
+		}
+
+		/// Stops the tween for good.
+		public void Kill() {
+			isPlaying = false;
+			DOTween.Untrack( this );
 		}
 
 		/// Back to the start (and its delay), then plays.

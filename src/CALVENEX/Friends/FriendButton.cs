@@ -131,11 +131,13 @@ namespace CALVENEX.Friends
 		}
 
 		void Refresh() {
-			// With an empty avatar the previous sprite is kept, so a reused row may show an
-			// earlier image.
+			// With an empty avatar the default sprite is shown, so a reused row drops an earlier
+			// image.
 			if(friend.avatar != null && friend.avatar.Length > 0) {
 				var sprt = AssetManager.GetSpriteLink(friend.avatar);
 				avatar.sprite = sprt != null ? sprt : defaultSprite;
+			} else {
+				avatar.sprite = defaultSprite;
 			}
 			usernameText.text = friend.username;
 			levelText.text = friend.level.ToString();
@@ -146,9 +148,7 @@ namespace CALVENEX.Friends
 			inviteNoButton.SetActive(type == FriendType.invite);
             inviteOkButton.SetActive(type == FriendType.invite);
 
-			// This coarser check ignores the online and seated tests; RefreshInviteTable narrows
-			// it on the next table event.
-			inviteToTableButton.SetActive(type == FriendType.friend && CoreManager.inTable);
+			RefreshInviteTable();
 
 			onlineImage.gameObject.SetActive(type == FriendType.friend);
 			if(type == FriendType.friend) onlineImage.color = friend.online ? onlineColor : offlineColor;

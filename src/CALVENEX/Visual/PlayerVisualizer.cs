@@ -583,7 +583,10 @@ namespace CALVENEX.Visual
         {
             bool isFriend = FriendsManager.IsFriend(player.id);
 
-            playerNameText.color = isFriend ? nameFriendColor : nameStdColor;
+            // The alpha stays, so a player out of the hand keeps the dimmed name.
+            Color nameColor = isFriend ? nameFriendColor : nameStdColor;
+            nameColor.a = playerNameText.color.a;
+            playerNameText.color = nameColor;
             sendMsgButton.SetActive(!player.isLocalPlayer && isFriend);
             addToFriendButton.SetActive(!player.isLocalPlayer && !isFriend && !FriendsManager.IsInvite(player.id));
 
@@ -703,6 +706,8 @@ namespace CALVENEX.Visual
 
             shortMenu.SetActive(false);
             infoMenu.SetActive(false);
+            _shortMenuOpened = _infoMenuOpened = false;
+            messageBubbleObject.SetActive(false);
         }
 
         IEnumerator HideAction()

@@ -73,10 +73,10 @@ namespace CALVENEX.Visual
                 if (Application.isPlaying)
                 {
                     if (exchangeAnimator.gameObject.activeInHierarchy)
-                        exchangeAnimator.SetBool("play", true);
+                        exchangeAnimator.SetBool("play", false);
 
                     if (chipsAnimator.gameObject.activeInHierarchy)
-                        chipsAnimator.SetBool("play", false);
+                        chipsAnimator.SetBool("play", true);
                 }
             }
             else if (exchangeToggle.isOn)
@@ -86,10 +86,10 @@ namespace CALVENEX.Visual
                 if (Application.isPlaying)
                 {
                     if (exchangeAnimator.gameObject.activeInHierarchy)
-                        exchangeAnimator.SetBool("play", false);
+                        exchangeAnimator.SetBool("play", true);
 
                     if (chipsAnimator.gameObject.activeInHierarchy)
-                        chipsAnimator.SetBool("play", true);
+                        chipsAnimator.SetBool("play", false);
                 }
             }
         }

@@ -88,6 +88,12 @@ namespace CALVENEX.Visual
             loadingText.Switch(true);
         }
 
+        private void OnDisable()
+        {
+            playersCountWidget.onSelectionChanged -= RefreshSortingTables;
+            cardWidget.onSelectionChanged -= RefreshSortingTables;
+        }
+
         /// <summary>
         /// Метод сортирует игровые столы описанные выше
         /// </summary>

@@ -77,6 +77,15 @@ namespace CALVENEX.Visual
             isActive = false;
         }
 
+        /// <summary>
+        /// The bob goes back to its start and is dropped; OnEnable builds a new one.
+        /// </summary>
+        private void OnDisable()
+        {
+            sequence.Rewind();
+            sequence.Kill();
+        }
+
         private void Animate(bool animate)
         {
             if (animate)

@@ -306,6 +306,11 @@ namespace CALVENEX.Visual
 
         private Table tableToInvite;
 
+        /// <summary>
+        /// The tables of the invites received, by table id, so each invite notice answers for its own.
+        /// </summary>
+        private readonly Dictionary<int, Table> inviteTables = new Dictionary<int, Table>();
+
         public ScreenState stateBeforeProfile
         {
             get { return _stateBeforeProfile; }
@@ -397,11 +402,13 @@ namespace CALVENEX.Visual
                 GetStateCanvasGroup(state).Switch(false);
                 SwitchOffAllCanvasGroups();
                 _state = value;
-                // A back navigation pops the newest history entry, but the default screen is never
-                // popped. This leaves a fallback entry at the bottom of the history.
+                // A back navigation pops the newest history entry, the screen left, but not the
+                // screen returned to (as from an overlay), and the default screen is never popped.
+                // This leaves a fallback entry at the bottom of the history.
                 if (back)
                 {
-                    if (stateHistory.Count > 0 && stateHistory[stateHistory.Count - 1] != GetDefaultState())
+                    if (stateHistory.Count > 0 && stateHistory[stateHistory.Count - 1] != GetDefaultState()
+                        && stateHistory[stateHistory.Count - 1] != value)
                     {
                         stateHistory.RemoveAt(stateHistory.Count - 1);
                     }
@@ -495,12 +502,17 @@ namespace CALVENEX.Visual
 
         /// <summary>
         /// Handles the invite buttons on a notice. Accepting only counts while the shown notice is
-        /// a table invite and a target table is remembered. Private tables first ask for the
+        /// a table invite, whose table is remembered. Private tables first ask for the
         /// password, and the password screen then calls EnterInviteTable. Declining, or any other
         /// case, drops the remembered table and goes back.
         /// </summary>
         public void AnswerTableInvite(bool accept)
         {
+            if (currentNotify != null && currentNotify.type == NotifyType.inviteToTable)
+            {
+                inviteTables.TryGetValue(currentNotify.tableId, out tableToInvite);
+            }
+
             if (accept && tableToInvite != null && currentNotify.type == NotifyType.inviteToTable)
             {
                 if (tableToInvite.isPrivate)
@@ -577,10 +589,14 @@ namespace CALVENEX.Visual
                     // The localized template has the literal "1" as its placeholder. Every "1" in
                     // the text is replaced, so a template with another "1" would change too.
                     var message = LanguageManager.GetString(253).Replace("1", betMod.LongToStr());
+                    var onNotice = state == ScreenState.notification;
                     AddNotify(message);
-                    // AddNotify may already have shown this notice. In that case this call shows
-                    // the next one, or falls back to history when the queue is empty.
-                    NextNotify();
+                    // AddNotify shows this notice itself, unless the invite notice is still on
+                    // screen; then this call shows it.
+                    if (onNotice)
+                    {
+                        NextNotify();
+                    }
                 }
                 else
                 {
@@ -591,6 +607,9 @@ namespace CALVENEX.Visual
                     }
                 }
             }
+
+            // The invite is answered, so a later password entry goes to the table clicked then.
+            tableToInvite = null;
         }
 
         /// <summary>
@@ -1993,8 +2012,7 @@ namespace CALVENEX.Visual
 
         /// <summary>
         /// Invites are only taken from known friends. An identical invite already queued or on
-        /// screen is dropped. tableToInvite holds only the newest invite, so answering an older
-        /// invite notice acts on the newest table.
+        /// screen is dropped. Each invite's table is kept by its id for when its notice is answered.
         /// </summary>
         private void OnInviteToTable(string username, int friendId, Table table)
         {
@@ -2020,7 +2038,7 @@ namespace CALVENEX.Visual
                 str = str.Replace("{0}", username);
                 str = str.Replace("{1}", table.tableName);
                 str = str.Replace("{2}", table.bet.ToString());
-                tableToInvite = table;
+                inviteTables[table.id] = table;
                 AddNotify(str, NotifyType.inviteToTable, friendId, table.id);
             }
         }
