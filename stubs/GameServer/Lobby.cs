@@ -97,8 +97,8 @@ namespace GameServer {
 			p.Table = t;
 			if (p.Session != null) p.Session.RoomId = t.RoomId;
 			Say("user " + p.Id + " sits at table " + t.Id + " (" + t.Players.Count + "/" + t.MaxPlayers + ")");
-			SendTableChat(p);
 			OnSeated(t, p);
+			SendTableChat(p);
 		}
 
 		/// <summary>Takes the player from the table; an empty table is closed.</summary>

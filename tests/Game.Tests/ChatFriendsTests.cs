@@ -28,6 +28,8 @@ namespace Game.Tests
 
 		static GameServer.Profile Profile(string id) { return TestGame.server.FindProfile(id); }
 
+		static AudioSource Sound(string field) { return Scene.Get<AudioSource>(Object.FindObjectOfType<SoundManager>(), field); }
+
 		static void MakeFriends(GameServer.Profile a, GameServer.Profile b)
 		{
 			lock (TestGame.server.Sync) { a.Friends.Add(b.Id); b.Friends.Add(a.Id); }
@@ -46,7 +48,11 @@ namespace Game.Tests
 		{
 			ChatManager.enableGlobalChat = true;
 			try {
+				lock (TestGame.server.Sync) TestGame.server.ChatLog.Add(new GameServer.ChatMessage { Id = 9301, Sender = 9301, SenderName = "Someone", Mode = GameServer.Server.ChatCommon, Place = 1, Text = "hello", Date = GameServer.Server.Now });
 				TestGame.Start("chat-ann");
+				// Another player's fresh message in the room sounds.
+				Scene.ui.OnRoomClick(CoreManager.rooms.Find(r => r.id == 1));
+				TestGame.Run(() => Sound("onChatMessageReceivedSound").isPlaying);
 				ChatController chat = Scene.Get<ChatController>(Scene.ui, "chat");
 				chat.Switch();
 				Type(chat, "messageField", "");
@@ -80,6 +86,31 @@ namespace Game.Tests
 			TestGame.Run(() => History("chatController").EndsWith("\n" + CoreManager.profile.userName + ": Good luck!"));
 			lock (TestGame.server.Sync) Assert.Contains(TestGame.server.ChatLog, m => m.Mode == GameServer.Server.ChatTable && m.Place == t.Id && m.Text == "2");
 			TestGame.server.Unseat(Profile("chat-host"), "test over");
+		}
+
+		[Fact]
+		public void AnotherPlayersTableMessageSoundsAndShowsOnTheirSeatUntilItIsHidden()
+		{
+			TestGame.Start("chat-kim");
+			GameServer.Profile kim = Profile("chat-kim");
+			TestGame.Start("chat-lee");
+			GameServer.Table t = TableOf(kim, 9203);
+			lock (TestGame.server.Sync) t.Seats[kim] = new GameServer.TablePlayer { P = kim, Pos = 1 };
+			lock (TestGame.server.Sync) TestGame.server.ChatLog.Add(new GameServer.ChatMessage { Id = 9203, Sender = kim.Id, SenderName = kim.Username, Mode = GameServer.Server.ChatTable, Place = t.Id, Recipient = t.Id, Text = "1", Date = GameServer.Server.Now });
+			// The sound manager switched off and on again still plays.
+			GameObject sounds = Object.FindObjectOfType<SoundManager>().gameObject;
+			sounds.SetActive(false);
+			sounds.SetActive(true);
+			CoreManager.EnterToTable(new Table(t.Id), null);
+			TestGame.Run(() => CoreManager.inTable && Sound("onChatMessageReceivedSound").isPlaying && Sound("playAmbientMusic").isPlaying
+				&& AziPlayer.allPlayers.Exists(p => p.id == kim.Id));
+			PlayerVisualizer seat = AziPlayer.allPlayers.Find(p => p.id == kim.Id).GetComponentInChildren<PlayerVisualizer>();
+			GameObject bubble = Scene.Get<GameObject>(seat, "messageBubbleObject");
+			Assert.True(bubble.activeSelf);
+			seat.gameObject.SetActive(false);
+			seat.gameObject.SetActive(true);
+			Assert.False(bubble.activeSelf);
+			TestGame.server.Unseat(kim, "test over");
 		}
 
 		[Fact]
@@ -171,25 +202,49 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AFriendsTableInviteEntersTheTable()
+		public void EachFriendsTableInviteEntersItsOwnTable()
 		{
 			TestGame.Start("inv-host");
 			GameServer.Profile host = Profile("inv-host");
+			TestGame.Start("inv-other");
+			GameServer.Profile other = Profile("inv-other");
 			TestGame.Start("inv-guest");
 			GameServer.Profile guest = Profile("inv-guest");
 			MakeFriends(host, guest);
+			MakeFriends(other, guest);
 			FriendsManager.RefreshFriends();
-			TestGame.Run(() => FriendsManager.IsFriend(host.Id));
+			TestGame.Run(() => FriendsManager.IsFriend(host.Id) && FriendsManager.IsFriend(other.Id));
 			GameServer.Table t = TableOf(host, 9202);
+			GameServer.Table next = TableOf(other, 9204);
+			var locked = new GameServer.Table { Id = 9205, RoomId = 1, Name = "Locked", Bet = 100, MaxPlayers = 4, Private = true, Password = "secret" };
+			lock (TestGame.server.Sync) TestGame.server.Tables.Add(locked);
+			try {
+				// The second invite waits behind the first.
+				TestGame.server.InviteToTable(host, guest.Id);
+				TestGame.server.InviteToTable(other, guest.Id);
+				TestGame.Run(() => Scene.state == ScreenState.notification);
+				Assert.Contains(host.Username, Scene.Describe());
+				Assert.True(Scene.Get<GameObject[]>(Scene.ui, "inviteTableButtons").All(b => b.activeSelf));
+				Scene.ui.AnswerTableInvite(true);
+				TestGame.Run(() => CoreManager.inTable && CoreManager.table.id == t.Id);
+				Assert.Same(t, guest.Table);
 
-			TestGame.server.InviteToTable(host, guest.Id);
-			TestGame.Run(() => Scene.state == ScreenState.notification);
-			Assert.Contains(host.Username, Scene.Describe());
-			Assert.True(Scene.Get<GameObject[]>(Scene.ui, "inviteTableButtons").All(b => b.activeSelf));
-			Scene.ui.AnswerTableInvite(true);
-			TestGame.Run(() => CoreManager.inTable && CoreManager.table.id == t.Id && Scene.state == ScreenState.play);
-			Assert.Same(t, guest.Table);
-			TestGame.server.Unseat(host, "test over");
+				// Later a private table picked from the list takes its password.
+				Scene.ui.Leave();
+				Scene.ui.OnRoomClick(CoreManager.rooms.Find(r => r.id == 1));
+				TestGame.Run(() => Scene.Describe().Contains("[Locked bet"));
+				Scene.Get<List<TableButton>>(Scene.Get<TablesVisualizer>(Scene.ui, "tablesVisualizer"), "spawned")
+					.Single(b => Scene.Get<Text>(b, "tableNameText").text == "Locked").OnClick();
+				Scene.Get<InputField>(Scene.ui, "tablePasswordField").text = "secret";
+				Scene.ui.OnTablePasswordEnterClick();
+				TestGame.Run(() => CoreManager.inTable && CoreManager.table.id == locked.Id);
+				Assert.Same(locked, guest.Table);
+				Scene.ui.Leave();
+			} finally {
+				TestGame.server.Unseat(host, "test over");
+				TestGame.server.Unseat(other, "test over");
+				lock (TestGame.server.Sync) TestGame.server.Tables.Remove(locked);
+			}
 		}
 
 		[Fact]
@@ -208,6 +263,10 @@ namespace Game.Tests
 			TestGame.Run(() => Scene.Get<Text>(Friends, "chatText").text == alice.Username + ": hello bob");
 
 			TestGame.Start("pm-bob");
+			Assert.Empty(ChatManager.personal);
+			ChatManager chatManager = Object.FindObjectOfType<ChatManager>();
+			chatManager.enabled = false;
+			chatManager.enabled = true;
 			TestGame.Run(() => Scene.Get<Text[]>(Scene.ui, "newMessageTexts")[0].text == "1");
 			Scene.ui.OpenFriendsScreen();
 			TestGame.Run(() => Row(alice.Id, FriendType.friend) != null && Scene.Get<Text>(Row(alice.Id, FriendType.friend), "msgUnreadText").text == "1");

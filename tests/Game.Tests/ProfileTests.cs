@@ -258,6 +258,14 @@ namespace Game.Tests
 			string dir = Path.Combine(Environment.GetEnvironmentVariable("AZI_DATA_PATH"), "Logs");
 			Assert.Contains(Directory.GetFiles(dir), f => File.ReadAllText(f).Contains("UIManager: initialized"));
 
+			// A second Logger destroys itself as a duplicate and leaves the file open.
+			string file = (string)typeof(CALVENEX.Logger).GetField("oldFileName", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+			new GameObject("Second logger").AddComponent<CALVENEX.Logger>();
+			Scene.RunUntil(null, 0.2f);
+			CALVENEX.Logger.Log("after the duplicate");
+			Assert.Contains("UIManager: initialized", File.ReadAllText(file));
+			Assert.Contains("after the duplicate", File.ReadAllText(file));
+
 			TestGame.server.RequestLogFrom("logged");
 			GameServer.Profile p = TestGame.server.FindProfile("logged");
 			TestGame.Run(() => { lock (TestGame.server.Sync) return p.Logs.Count > 0; });

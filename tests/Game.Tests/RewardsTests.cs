@@ -151,6 +151,8 @@ namespace Game.Tests
 				Assert.Equal(new[] { 2, 1 }, held.Single(p => p.Id == others[0]).Gifts.Select(g => g.GiftId));
 				Assert.Equal(new[] { 1 }, held.Single(p => p.Id == others[1]).Gifts.Select(g => g.GiftId));
 			}
+			AchievmentsManager.BuyGift(AchievmentsManager.gifts[0]);
+			TestGame.Run(() => AziPlayer.localPlayer.gifts.Count == 1);
 			Scene.ui.Leave();
 			TestGame.Run(() => !CoreManager.inTable && Scene.state == ScreenState.rooms);
 		}

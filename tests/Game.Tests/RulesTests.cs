@@ -40,6 +40,17 @@ namespace Game.Tests
 			Assert.True(EnterTableError.ParseEnterTableError("incorrect password") == EnterTableError.passwordError);
 			Assert.True(EnterTableError.ParseEnterTableError("not free places") == EnterTableError.TableFull);
 			Assert.True(EnterTableError.ParseEnterTableError("not enough chips") == EnterTableError.notEnoughChips);
+			Assert.True(RegError.ParseRegError("OK") == RegError.Success);
+			Assert.False(RegError.ParseRegError("invalid token") == RegError.Success);
+		}
+
+		[Fact]
+		public void ANullReplyParsesToEmptyResults()
+		{
+			Assert.False(AziJsonParser.ParseUnread("null", out Dictionary<int, int> unread));
+			Assert.Empty(unread);
+			Assert.False(AziJsonParser.ParseIntArray("null", out int[] ids));
+			Assert.Empty(ids);
 		}
 	}
 }

@@ -15,7 +15,11 @@ namespace Game.Tests
 {
 	public class ShopTests
 	{
-		static CanvasGroup Group(string name) { return Scene.Get<CanvasGroup>(Scene.Get<ShopController>(Scene.Get<MainScreenShopController>(Scene.ui, "shopController"), "shopController"), name); }
+		static ShopController Content { get { return Scene.Get<ShopController>(Scene.Get<MainScreenShopController>(Scene.ui, "shopController"), "shopController"); } }
+
+		static CanvasGroup Group(string name) { return Scene.Get<CanvasGroup>(Content, name); }
+
+		static Animator ShopAnimator(string name) { return Scene.Get<Animator>(Content, name); }
 
 		static BuyItem[] Packs() { return Scene.Get<BuyItem[]>(Scene.Get<PaymentVisualizer>(Scene.ui, "paymentVisualizer"), "items"); }
 
@@ -26,6 +30,7 @@ namespace Game.Tests
 			Scene.ui.OpenShopScreen();
 			Assert.Equal(ScreenState.shop, Scene.state);
 			Assert.True(Group("chipsGroup").interactable && !Group("exchangeGroup").interactable);
+			Assert.True(ShopAnimator("chipsAnimator").GetBool("play") && !ShopAnimator("exchangeAnimator").GetBool("play"));
 			TestGame.Run(() => CoreManager.goods.Count > 0);
 			foreach (GameServer.Good good in TestGame.server.Goods) {
 				BuyItem pack = Packs().Single(p => p.id == good.Id);
@@ -159,9 +164,11 @@ namespace Game.Tests
 			Assert.Equal(TestGame.server.AdRewardWindow, AdParameters.maxRewardTime);
 			GameServer.Profile server = TestGame.server.FindProfile("ad-gus");
 			long chips = server.Chips;
+			int views = PlayerPrefs.GetInt("ad_count");
 			TestGame.Run(() => AdManager.isRewardReady);
 			Scene.ui.WatchRewardVideo();
 			TestGame.Run(() => Scene.state == ScreenState.notification);
+			Assert.Equal(views + 1, PlayerPrefs.GetInt("ad_count"));
 			Assert.Equal(LanguageManager.GetString(141), Notice());
 			Assert.Equal(chips + TestGame.server.AdRewardChips, server.Chips);
 			TestGame.Run(() => Panel().chipsText.text == server.Chips.LongToStr());

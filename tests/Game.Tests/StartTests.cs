@@ -79,6 +79,10 @@ namespace Game.Tests
 			Scene.ui.OnRoomClick(CoreManager.rooms.Find(r => r.id == 1));
 			Assert.Equal(ScreenState.tables, Scene.state);
 			TestGame.Run(() => Scene.Describe().Contains("[First bet"));
+			TablesVisualizer list = Scene.Get<TablesVisualizer>(Scene.ui, "tablesVisualizer");
+			list.enabled = false;
+			list.enabled = true;
+			Assert.Single(Scene.Get<System.Action>(Scene.Get<CardSelectionWidget>(list, "cardWidget"), "onSelectionChanged").GetInvocationList());
 			lock (TestGame.server.Sync) tables.Add(new GameServer.Table { Id = 9002, RoomId = 1, Name = "Second", Bet = 300, MaxPlayers = 4 });
 			TestGame.Run(() => Scene.Describe().Contains("[Second bet"), 12);
 			lock (TestGame.server.Sync) tables.RemoveAll(t => t.Id > 9000);
@@ -90,10 +94,60 @@ namespace Game.Tests
 			TestGame.Start("frank");
 			GameServer.Profile frank = TestGame.server.FindProfile("frank");
 			lock (TestGame.server.Sync) frank.Chips = 50000000000;
-			TestGame.Start("frank");
-			Scene.ui.OpenTopPlayersScreen();
-			TestGame.Run(() => Scene.Describe().Contains("[1. " + frank.Username + " "));
-			Assert.Equal(ScreenState.topPlayers, Scene.state);
+			// A handler that fails loses its own packet; the packets after it are still handled.
+			System.Action<string> failing = json => throw new System.InvalidOperationException("a failing handler");
+			ClientManager.onLeaders += failing;
+			try {
+				TestGame.Start("frank");
+				Scene.ui.OpenTopPlayersScreen();
+				TestGame.Run(() => Scene.Describe().Contains("[1. " + frank.Username + " "));
+				Assert.Equal(ScreenState.topPlayers, Scene.state);
+				lock (TestGame.server.Sync) frank.Chips = 50000000001;
+				CoreManager.UpdateProfile();
+				TestGame.Run(() => CoreManager.profile.chips == 50000000001);
+			} finally {
+				ClientManager.onLeaders -= failing;
+			}
+		}
+
+		[Fact]
+		public void ASignInOnIosFinishesOnce()
+		{
+			int auths = 0;
+			System.Action counted = () => auths++;
+			SocialManager.onAuth += counted;
+			Application.platform = RuntimePlatform.IPhonePlayer;
+			try {
+				TestGame.Start("ios-ivy");
+			} finally {
+				Application.platform = RuntimePlatform.Android;
+				SocialManager.onAuth -= counted;
+			}
+			Assert.Equal(1, auths);
+		}
+
+		[Fact]
+		public void ASignInSendsTheAccountsEmailAndANewAccountWithoutOneDropsIt()
+		{
+			GooglePlayGames.PlayGamesPlatform.defaultEmail = "ann@example.org";
+			try {
+				TestGame.Start("mail-ann");
+			} finally {
+				GooglePlayGames.PlayGamesPlatform.defaultEmail = string.Empty;
+			}
+			Assert.Equal("ann@example.org", TestGame.server.FindProfile("mail-ann").Email);
+			TestGame.Start("mail-ben");
+			Assert.Equal("", TestGame.server.FindProfile("mail-ben").Email);
+			Assert.Equal("", PlayerPrefs.GetString("email"));
+		}
+
+		[Fact]
+		public void ASceneLoadStartedWhenAnotherFinishesRunsItsOwnCallback()
+		{
+			TestGame.Start("loader");
+			bool chained = false;
+			SceneLoader.LoadScene("Main", () => SceneLoader.LoadScene("Main", () => chained = true));
+			TestGame.Run(() => chained);
 		}
 
 		[Fact]

@@ -87,12 +87,17 @@ namespace Game.Tests
 		{
 			TestGame.Start("tp-joiner");
 			try {
-				AddTable(9101, "Open");
+				GameServer.Table open = AddTable(9101, "Open");
+				// A player there has already joined the hand; the seats' snapshot says so.
+				var joined = new GameServer.Profile { Id = 9911, Username = "Joined" };
+				lock (server.Sync) { open.Players.Add(joined); open.Seats[joined] = new GameServer.TablePlayer { P = joined, Pos = 1, Bot = true, Joined = true }; }
 				GameServer.Table locked = AddTable(9102, "Locked", "secret");
 				OpenRoom("Open", "Locked");
 				Tap("Open");
 				TestGame.Run(Seated);
 				Assert.Equal(9101, CoreManager.table.id);
+				TestGame.Run(() => AziPlayer.allPlayers.Exists(p => p.id == joined.Id));
+				Assert.True(AziPlayer.allPlayers.Find(p => p.id == joined.Id).initJoin);
 
 				Scene.ui.Leave();
 				TestGame.Run(() => Scene.state == ScreenState.rooms);
@@ -106,6 +111,7 @@ namespace Game.Tests
 				Assert.Contains(server.FindProfile("tp-joiner"), locked.Players);
 			} finally {
 				Done();
+				lock (server.Sync) server.Tables.RemoveAll(t => t.Id == 9101);
 			}
 		}
 
@@ -234,6 +240,21 @@ namespace Game.Tests
 			} finally {
 				Done();
 			}
+		}
+
+		[Fact]
+		public void AHighlightedCardEnabledAgainBobsWithOneTween()
+		{
+			TestGame.Start("tp-card");
+			var card = new GameObject("Card").AddComponent<UICardVisualizer>();
+			card.isOn = true;
+			card.isActive = true;
+			Assert.True(Scene.RunUntil(() => card.transform.localPosition.y > 0, 2));
+			card.gameObject.SetActive(false);
+			card.gameObject.SetActive(true);
+			float y = card.transform.localPosition.y;
+			Scene.RunUntil(null, 0.3f);
+			Assert.Equal(y, card.transform.localPosition.y);
 		}
 
 		[Fact]
