@@ -76,7 +76,7 @@ namespace CALVENEX.Networking {
 			if (token != null && token.Type == JTokenType.String) {
 				int[] result;
 				AziJsonParser.ParseIntArray((string)token, out result);
-				return result ?? new int[0];
+				return result;
 			}
 			return Read(key, new int[0]) ?? new int[0];
 		}
