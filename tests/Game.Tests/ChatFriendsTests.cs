@@ -231,10 +231,8 @@ namespace Game.Tests
 
 				// Later a private table picked from the list takes its password.
 				Scene.ui.Leave();
-				Scene.ui.OnRoomClick(CoreManager.rooms.Find(r => r.id == 1));
-				TestGame.Run(() => Scene.Describe().Contains("[Locked bet"));
-				Scene.Get<List<TableButton>>(Scene.Get<TablesVisualizer>(Scene.ui, "tablesVisualizer"), "spawned")
-					.Single(b => Scene.Get<Text>(b, "tableNameText").text == "Locked").OnClick();
+				TablePlayTests.OpenRoom("Locked");
+				TablePlayTests.Tap("Locked");
 				Scene.Get<InputField>(Scene.ui, "tablePasswordField").text = "secret";
 				Scene.ui.OnTablePasswordEnterClick();
 				TestGame.Run(() => CoreManager.inTable && CoreManager.table.id == locked.Id);

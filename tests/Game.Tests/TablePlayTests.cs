@@ -19,7 +19,7 @@ namespace Game.Tests
 
 		static bool Seated() { return Scene.state == ScreenState.play && AziPlayer.localPlayer != null; }
 
-		static void OpenRoom(params string[] tables)
+		internal static void OpenRoom(params string[] tables)
 		{
 			Scene.ui.OnRoomClick(CoreManager.rooms.Find(r => r.id == 1));
 			TestGame.Run(() => tables.All(t => Scene.Describe().Contains("[" + t + " bet")));
@@ -34,7 +34,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Taps the table's button in the list, as the player would.</summary>
-		static void Tap(string name)
+		internal static void Tap(string name)
 		{
 			Scene.Get<List<TableButton>>(Ui<TablesVisualizer>("tablesVisualizer"), "spawned")
 				.Single(b => Scene.Get<Text>(b, "tableNameText").text == name).OnClick();
