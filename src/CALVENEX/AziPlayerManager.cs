@@ -22,28 +22,28 @@ namespace CALVENEX
         /// </summary>
         void OnEnable()
         {
-            ClientManager.RegisterHandler(514, RpcAddPlayer);
-            ClientManager.RegisterHandler(515, RpcDeletePlayer);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcAddPlayer, RpcAddPlayer);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcDeletePlayer, RpcDeletePlayer);
             
-            ClientManager.RegisterHandler(701, RpcRefreshUserInfo);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshUserInfo, RpcRefreshUserInfo);
         
-            ClientManager.RegisterHandler(702, RpcRefreshPlayerInfo);
-            ClientManager.RegisterHandler(703, RpcRefreshLevel);
-            ClientManager.RegisterHandler(704, RpcRefreshGames);
-            ClientManager.RegisterHandler(705, RpcRefreshWinGames);
-            ClientManager.RegisterHandler(706, RpcRefreshIcon);
-            ClientManager.RegisterHandler(707, RpcRefreshPlayerAction);
-            ClientManager.RegisterHandler(708, RpcRefreshCurrentPlayer);
-            ClientManager.RegisterHandler(709, RpcRefreshInGame);
-            ClientManager.RegisterHandler(710, RpcRefreshDealer);
-            ClientManager.RegisterHandler(711, RpcRefreshInitJoin);
-            ClientManager.RegisterHandler(712, RpcRefreshFirstPlayer);
-            ClientManager.RegisterHandler(713, RpcRefreshDark);
-            ClientManager.RegisterHandler(714, RpcRefreshHand);
-            ClientManager.RegisterHandler(715, RpcRefreshUsername);
-            ClientManager.RegisterHandler(716, RpcRefreshBet);
-            ClientManager.RegisterHandler(717, RpcRefreshBribes);
-            ClientManager.RegisterHandler(718, RpcRefreshActiveCards);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshPlayerInfo, RpcRefreshPlayerInfo);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshLevel, RpcRefreshLevel);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshGames, RpcRefreshGames);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshWinGames, RpcRefreshWinGames);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshIcon, RpcRefreshIcon);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshPlayerAction, RpcRefreshPlayerAction);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshCurrentPlayer, RpcRefreshCurrentPlayer);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshInGame, RpcRefreshInGame);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshDealer, RpcRefreshDealer);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshInitJoin, RpcRefreshInitJoin);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshFirstPlayer, RpcRefreshFirstPlayer);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshDark, RpcRefreshDark);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshHand, RpcRefreshHand);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshUsername, RpcRefreshUsername);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshBet, RpcRefreshBet);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshBribes, RpcRefreshBribes);
+            ClientManager.RegisterHandler(NetworkProtocol.RpcRefreshActiveCards, RpcRefreshActiveCards);
             
             Logger.Log("AziPlayerManager: registered handlers");
         }
@@ -54,28 +54,28 @@ namespace CALVENEX
         /// </summary>
         void OnDisable()
         {
-            ClientManager.UnregisterHandler(514);
-            ClientManager.UnregisterHandler(515);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcAddPlayer);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcDeletePlayer);
             
-            ClientManager.UnregisterHandler(701);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshUserInfo);
         
-            ClientManager.UnregisterHandler(702);
-            ClientManager.UnregisterHandler(703);
-            ClientManager.UnregisterHandler(704);
-            ClientManager.UnregisterHandler(705);
-            ClientManager.UnregisterHandler(706);
-            ClientManager.UnregisterHandler(707);
-            ClientManager.UnregisterHandler(708);
-            ClientManager.UnregisterHandler(709);
-            ClientManager.UnregisterHandler(710);
-            ClientManager.UnregisterHandler(711);
-            ClientManager.UnregisterHandler(712);
-            ClientManager.UnregisterHandler(713);
-            ClientManager.UnregisterHandler(714);
-            ClientManager.UnregisterHandler(715);
-            ClientManager.UnregisterHandler(716);
-            ClientManager.UnregisterHandler(717);
-            ClientManager.UnregisterHandler(718);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshPlayerInfo);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshLevel);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshGames);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshWinGames);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshIcon);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshPlayerAction);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshCurrentPlayer);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshInGame);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshDealer);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshInitJoin);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshFirstPlayer);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshDark);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshHand);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshUsername);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshBet);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshBribes);
+            ClientManager.UnregisterHandler(NetworkProtocol.RpcRefreshActiveCards);
             
             Logger.Log("AziPlayerManager: unregistered handlers");
         }
