@@ -621,7 +621,7 @@ namespace CALVENEX
                 // Each command is a packet tagged with a numeric code from 801 to 809, carrying
                 // the profile id and the current table id. It is sent only when this object is the
                 // local player; otherwise an error is logged and nothing is sent.
-                Packet p = new Packet(801);
+                Packet p = new Packet(NetworkProtocol.CmdLeave);
                 p.Set("user_id", CoreManager.profile.id);
                 p.Set("table_id", CoreManager.table.id);
                 p.Send();
@@ -634,7 +634,7 @@ namespace CALVENEX
         {
             if (isLocalPlayer)
             {
-                Packet p = new Packet(802);
+                Packet p = new Packet(NetworkProtocol.CmdFold);
                 p.Set("user_id", CoreManager.profile.id);
                 p.Set("table_id", CoreManager.table.id);
                 p.Send();
@@ -650,7 +650,7 @@ namespace CALVENEX
         {
             if (isLocalPlayer)
             {
-                Packet p = new Packet(803);
+                Packet p = new Packet(NetworkProtocol.CmdTurn);
                 p.Set("user_id", CoreManager.profile.id);
                 p.Set("table_id", CoreManager.table.id);
                 p.Set("bet", bet);
@@ -664,7 +664,7 @@ namespace CALVENEX
         {
             if (isLocalPlayer)
             {
-                Packet p = new Packet(804);
+                Packet p = new Packet(NetworkProtocol.CmdPassTurn);
                 p.Set("user_id", CoreManager.profile.id);
                 p.Set("table_id", CoreManager.table.id);
                 p.Send();
@@ -677,7 +677,7 @@ namespace CALVENEX
         {
             if (isLocalPlayer)
             {
-                Packet p = new Packet(805);
+                Packet p = new Packet(NetworkProtocol.CmdRaise);
                 p.Set("user_id", CoreManager.profile.id);
                 p.Set("table_id", CoreManager.table.id);
                 p.Set("bet", bet);
@@ -691,7 +691,7 @@ namespace CALVENEX
         {
             if (isLocalPlayer)
             {
-                Packet p = new Packet(806);
+                Packet p = new Packet(NetworkProtocol.CmdCall);
                 p.Set("user_id", CoreManager.profile.id);
                 p.Set("table_id", CoreManager.table.id);
                 p.Send();
@@ -704,7 +704,7 @@ namespace CALVENEX
         {
             if (isLocalPlayer)
             {
-                Packet packet = new Packet(807);    
+                Packet packet = new Packet(NetworkProtocol.CmdSelectCard);    
                 packet.Set("user_id", CoreManager.profile.id);
                 packet.Set("table_id", CoreManager.table.id);
                 packet.Set("card", card);
@@ -718,7 +718,7 @@ namespace CALVENEX
         {
             if (isLocalPlayer)
             {
-                Packet packet = new Packet(808);
+                Packet packet = new Packet(NetworkProtocol.CmdJoin);
                 packet.Set("user_id", CoreManager.profile.id);
                 packet.Set("table_id", CoreManager.table.id);
                 packet.Send();
@@ -731,7 +731,7 @@ namespace CALVENEX
         {
             if (isLocalPlayer)
             {
-                Packet packet = new Packet(809);
+                Packet packet = new Packet(NetworkProtocol.CmdCancelJoin);
                 packet.Set("user_id", CoreManager.profile.id);
                 packet.Set("table_id", CoreManager.table.id);
                 packet.Send();
