@@ -394,15 +394,15 @@ namespace CALVENEX {
 			if ( parsedJson != null ) {
 				for ( int i = 0; i < parsedJson.Count; i += 1 ) {
 					Table table = new Table();
-					table.id = ( int )parsedJson[i].GetIntValue( "id" );
-					table.maxPlayers = ( int )parsedJson[i].GetIntValue( "maxPlayers" );
-					table.currentPlayers = ( int )parsedJson[i].GetIntValue( "currentPlayers" );
-					table.suit = ( int )parsedJson[i].GetIntValue( "suit" );
-					table.bet = ( int )parsedJson[i].GetIntValue( "bet" );
+					table.id = parsedJson[i].GetIntValue( "id" );
+					table.maxPlayers = parsedJson[i].GetIntValue( "maxPlayers" );
+					table.currentPlayers = parsedJson[i].GetIntValue( "currentPlayers" );
+					table.suit = parsedJson[i].GetIntValue( "suit" );
+					table.bet = parsedJson[i].GetIntValue( "bet" );
 					// The room and creator ids come from the server's binding fields
 					// "bind_room_tables" and "bind_tables_users_creator".
-					table.roomId = ( int )parsedJson[i].GetIntValue( "bind_room_tables" );
-					table.userId = ( int )parsedJson[i].GetIntValue( "bind_tables_users_creator" );
+					table.roomId = parsedJson[i].GetIntValue( "bind_room_tables" );
+					table.userId = parsedJson[i].GetIntValue( "bind_tables_users_creator" );
 					table.tableName = parsedJson[i].GetStringValue( "tableName" );
 					table.isPrivate = parsedJson[i].GetBooleanValue( "privateTable" );
 					table.commission = parsedJson[i].GetIntValue( "commission" );
