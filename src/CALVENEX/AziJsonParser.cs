@@ -183,8 +183,7 @@ namespace CALVENEX {
 					
 					// "difference" may be fractional; Math.Round uses banker's rounding, so 2.5
 					// becomes 2 and 3.5 becomes 4.
-					float fl = parsedJson[i].GetFloatValue( "difference" );
-					gf.time = (int) Math.Round( fl );
+					gf.time = (int) Math.Round( parsedJson[i].GetFloatValue( "difference" ) );
 					
 					gf.fromId = parsedJson[i].GetIntValue( "user_from_id" );
 					gf.fromName = parsedJson[i].GetStringValue( "from_name" );
@@ -293,8 +292,7 @@ namespace CALVENEX {
 			
 			if ( parsedJson != null ) {
 				for ( int i = 0; i < parsedJson.Count; i += 1 ) {
-					int id = parsedJson[i].GetIntValue( "id" );
-					Achieve raw = new Achieve( id );
+					Achieve raw = new Achieve( parsedJson[i].GetIntValue( "id" ) );
 					raw.aziks = parsedJson[i].GetLongValue( "aziks" );
 					raw.chips = parsedJson[i].GetLongValue( "chips" );
 					raw.link = parsedJson[i].GetStringValue( "link" );
