@@ -295,7 +295,7 @@ namespace CALVENEX
 
             if (!DebugParameters.writeLogs)
             {
-                Debug.Log((object)log);
+                Debug.Log(log);
             }
             else if (_instance != null)
             {
@@ -318,7 +318,7 @@ namespace CALVENEX
             {
                 Write("Error:" + log);
             }
-            Debug.LogError((object)log);
+            Debug.LogError(log);
         }
 
         public void LogMessage(string message, string stackTrace, LogType type)
