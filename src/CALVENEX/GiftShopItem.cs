@@ -55,13 +55,13 @@ namespace CALVENEX {
 		public void RefreshPrice(int count = 1) {
 			// The suffix appears only above one, e.g. count 2 gives "1,000 x2" style text, count 1
 			// gives plain price.
-			string c = count > 1 ? " x" + count.ToString() : string.Empty;
-			priceText.text = gift.price > 0L ? gift.price.LongToStrFormat(false) + c : string.Empty;
-			priceAziksText.text = gift.priceAziks > 0 ? gift.priceAziks.IntToStrFormat(false) + c + " A" : string.Empty;
+			string countSuffix = count > 1 ? " x" + count.ToString() : string.Empty;
+			priceText.text = gift.price > 0L ? gift.price.LongToStrFormat(false) + countSuffix : string.Empty;
+			priceAziksText.text = gift.priceAziks > 0 ? gift.priceAziks.IntToStrFormat(false) + countSuffix + " A" : string.Empty;
 
-			bool b = CoreManager.profile.chips < (gift.price * count);
-			bool a = CoreManager.profile.aziks < (gift.priceAziks * count);
-			button.interactable = !(b || a);
+			bool notEnoughChips = CoreManager.profile.chips < (gift.price * count);
+			bool notEnoughAziks = CoreManager.profile.aziks < (gift.priceAziks * count);
+			button.interactable = !(notEnoughChips || notEnoughAziks);
 		}
 
 		public void Press() {
