@@ -44,9 +44,7 @@ namespace CALVENEX
             {
                 yield return null;
                 // Steps by animSpeed per frame, so 0.1 takes about ten frames to reach full alpha.
-                float col = color.a;
-                float anim = show ? animSpeed : -animSpeed;
-                color.a = Mathf.Clamp01(col + anim);
+                color.a = Mathf.Clamp01(color.a + (show ? animSpeed : -animSpeed));
                 sprite.color = color;
             }
         }
