@@ -136,9 +136,9 @@ namespace CALVENEX
         /// The exact inverse of CardToInt for 1..36. Any other code, including 0, becomes the six
         /// of spades (28), so bad input never throws.
         /// </summary>
-        public static Card IntToCard(int s)
+        public static Card IntToCard(int code)
         {
-            switch (s)
+            switch (code)
             {
                 case 1: return new Card(CardSuit.clubs, CardValue.six);
                 case 2: return new Card(CardSuit.clubs, CardValue.seven);
