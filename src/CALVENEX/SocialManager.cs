@@ -126,12 +126,12 @@ namespace CALVENEX
         private static int UnixTimeNow()
         {
             var timeSpan = (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0));
-            int r = (int)timeSpan.TotalSeconds;
-            if (Mathf.Abs(r) < 10)
+            int seconds = (int)timeSpan.TotalSeconds;
+            if (Mathf.Abs(seconds) < 10)
             {
-                r += 20;
+                seconds += 20;
             }
-            return r;
+            return seconds;
         }
 
         private static void PreAuth()
