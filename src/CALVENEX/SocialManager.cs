@@ -181,24 +181,24 @@ namespace CALVENEX
 
                     try
                     {
-                        Social.localUser.Authenticate((bool x) =>
+                        Social.localUser.Authenticate((bool success) =>
                         {
                             // The callback result and the localUser state are reconciled. A true
                             // result without an id counts as a failure.
-                            if (!x && Social.localUser.authenticated)
+                            if (!success && Social.localUser.authenticated)
                             {
                                 Logger.Log("SocialManager: auth result is false, but local user authenticated. Set aut result to true.");
-                                x = true;
+                                success = true;
                             }
 
-                            if (x && (Social.localUser.id == null || Social.localUser.id.Length <= 0))
+                            if (success && (Social.localUser.id == null || Social.localUser.id.Length <= 0))
                             {
                                 Logger.Log("SocialManager: auth result is true, but local user id is null or empty. Set aut result to false.");
-                                x = false;
+                                success = false;
                             }
 
-                            Logger.Log("SocialManager: auth result: " + x + ".");
-                            if (x)
+                            Logger.Log("SocialManager: auth result: " + success + ".");
+                            if (success)
                             {
                                 userId = Social.localUser.id;
                                 username = Social.localUser.userName;
@@ -222,55 +222,55 @@ namespace CALVENEX
                                         }
 
                                         authOnProcess = false;
-                                        authenticated = x;
+                                        authenticated = success;
                                         oldUserId = userId;
 
-                                        if (x && onAuth != null)
+                                        if (success && onAuth != null)
                                         {
                                             onAuth();
                                         }
                                         if (onFinish != null)
                                         {
-                                            onFinish(x);
+                                            onFinish(success);
                                         }
                                     });
                                 }
                                 else
                                 {
                                     authOnProcess = false;
-                                    authenticated = x;
+                                    authenticated = success;
                                     oldUserId = userId;
 
                                     LoadEmail();
 
-                                    if (x && onAuth != null)
+                                    if (success && onAuth != null)
                                     {
                                         onAuth();
                                     }
                                     if (onFinish != null)
                                     {
-                                        onFinish(x);
+                                        onFinish(success);
                                     }
                                 }
                             }
 
                             // A success has already finished in the branches above, on every
                             // platform; this path handles failures.
-                            if (!x)
+                            if (!success)
                             {
-                                string log = (x ? "platform isn't Android" : "false auth");
+                                string log = (success ? "platform isn't Android" : "false auth");
                                 Logger.Log("SocialManager: " + log + ". Local user authenticated: " + Social.localUser.authenticated + ", local user id: " + Social.localUser.id + ", local username: " + Social.localUser.userName
                                     + ". Current id:" + userId + ", name:" + username + ".");
-                                authenticated = x;
+                                authenticated = success;
                                 authOnProcess = false;
                                 oldUserId = userId;
-                                if (x && onAuth != null)
+                                if (success && onAuth != null)
                                 {
                                     onAuth();
                                 }
                                 if (onFinish != null)
                                 {
-                                    onFinish(x);
+                                    onFinish(success);
                                 }
                             }
                         });
