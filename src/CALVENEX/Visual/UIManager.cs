@@ -543,15 +543,15 @@ namespace CALVENEX.Visual
             var error = CoreManager.CanEnterToRoom(tableToInvite.bet, out betMod);
             if (error == 0 || DebugParameters.ignoreChipsLimit)
             {
-                CoreManager.AcceptInviteToTable(tableToInvite, delegate(EnterTableError obj)
+                CoreManager.AcceptInviteToTable(tableToInvite, delegate(EnterTableError result)
                 {
-                    if (obj != EnterTableError.none)
+                    if (result != EnterTableError.none)
                     {
                         // Maps each server refusal to a localized string id. Any reason not listed
                         // falls back to 61. This table also includes banned and minorVersion. The
                         // plain table-click and password paths each list a slightly different set.
                         var stringID = 0;
-                        switch (obj)
+                        switch (result)
                         {
                             case EnterTableError.notEnoughChips:
                                 stringID = 59;
@@ -722,10 +722,10 @@ namespace CALVENEX.Visual
                             }
                             else
                             {
-                                SocialManager.Authenticate(delegate(bool x)
+                                SocialManager.Authenticate(delegate(bool success)
                                 {
-                                    Logger.Log("UIManager: auth result:" + x);
-                                    if (x)
+                                    Logger.Log("UIManager: auth result:" + success);
+                                    if (success)
                                     {
                                         AuthGameService();
                                     }
@@ -1014,12 +1014,12 @@ namespace CALVENEX.Visual
                 else
                 {
                     GetStateCanvasGroup(state).interactable = false;
-                    CoreManager.EnterToTable(table, delegate(EnterTableError obj)
+                    CoreManager.EnterToTable(table, delegate(EnterTableError result)
                     {
-                        if (obj != EnterTableError.none)
+                        if (result != EnterTableError.none)
                         {
                             var stringID = 0;
-                            switch (obj)
+                            switch (result)
                             {
                                 case EnterTableError.notEnoughChips:
                                     stringID = 59;
@@ -1099,12 +1099,12 @@ namespace CALVENEX.Visual
             else
             {
                 clickTable.password = tablePasswordField.text;
-                CoreManager.EnterToTable(clickTable, delegate(EnterTableError obj)
+                CoreManager.EnterToTable(clickTable, delegate(EnterTableError result)
                 {
-                    if (obj != EnterTableError.none)
+                    if (result != EnterTableError.none)
                     {
                         var stringID = 0;
-                        switch (obj)
+                        switch (result)
                         {
                             case EnterTableError.notEnoughChips:
                                 stringID = 59;
@@ -1190,12 +1190,12 @@ namespace CALVENEX.Visual
                 if (error == 0 || DebugParameters.ignoreChipsLimit)
                 {
                     GetStateCanvasGroup(state).interactable = false;
-                    CoreManager.CreateTable(tableCreator.value, delegate(CreateTableError x)
+                    CoreManager.CreateTable(tableCreator.value, delegate(CreateTableError result)
                     {
-                        if (x != CreateTableError.none)
+                        if (result != CreateTableError.none)
                         {
                             var stringID = 0;
-                            switch (x)
+                            switch (result)
                             {
                                 case CreateTableError.notEnough:
                                     stringID = 64;
