@@ -935,11 +935,11 @@ namespace CALVENEX.Visual
         /// </summary>
         public void SetEmail()
         {
-            var s = emailInputField.text;
+            var email = emailInputField.text;
             SetState(ScreenState.bonus);
-            if (s != null && s.Length > 0 && s.Contains("@"))
+            if (email != null && email.Length > 0 && email.Contains("@"))
             {
-                ClientManager.SetEmail(s);
+                ClientManager.SetEmail(email);
                 var message = LanguageManager.GetString(262);
                 AddNotify(message);
             }
@@ -1367,10 +1367,10 @@ namespace CALVENEX.Visual
         /// </summary>
         public void Turn()
         {
-            var b = betSlider.intValue;
+            var bet = betSlider.intValue;
             if (CanCallCmd())
             {
-                AziPlayer.localPlayer.CmdTurn(b);
+                AziPlayer.localPlayer.CmdTurn(bet);
             }
         }
 
@@ -1384,10 +1384,10 @@ namespace CALVENEX.Visual
 
         public void Raise()
         {
-            var b = betSlider.intValue;
+            var bet = betSlider.intValue;
             if (CanCallCmd())
             {
-                AziPlayer.localPlayer.CmdRaise(b);
+                AziPlayer.localPlayer.CmdRaise(bet);
             }
         }
 
@@ -1896,14 +1896,14 @@ namespace CALVENEX.Visual
 
         private void RefreshAvatar()
         {
-            var spriteLink = AssetManager.GetSpriteLink(CoreManager.profile.avatar);
-            if (spriteLink != null)
+            var sprite = AssetManager.GetSpriteLink(CoreManager.profile.avatar);
+            if (sprite != null)
             {
                 for (var i = 0; i < playerInfos.Length; ++i)
                 {
                     if (playerInfos[i].playerAvatar != null)
                     {
-                        playerInfos[i].playerAvatar.sprite = spriteLink;
+                        playerInfos[i].playerAvatar.sprite = sprite;
                     }
                 }
             }
@@ -2685,14 +2685,14 @@ namespace CALVENEX.Visual
             engToggle.group = null;
             if (PlayerPrefs.HasKey(langKey))
             {
-                var a = PlayerPrefs.GetString(langKey);
-                if (a.Equals("english"))
+                var savedLanguage = PlayerPrefs.GetString(langKey);
+                if (savedLanguage.Equals("english"))
                 {
                     LanguageManager.currentLanguage = Language.english;
                 }
                 else
                 {
-                    if (a.Equals("russian"))
+                    if (savedLanguage.Equals("russian"))
                     {
                         LanguageManager.currentLanguage = Language.russian;
                     }
