@@ -384,7 +384,7 @@ namespace CALVENEX.Visual
                 && value != ScreenState.createTable && value != ScreenState.changeName && value != ScreenState.email &&
                 value != ScreenState.loading && value != ScreenState.changeName && value != ScreenState.exit &&
                 value != ScreenState.passwordEnter
-                && state != 0 && state != ScreenState.loading && state != ScreenState.siteAuth)
+                && state != ScreenState.auth && state != ScreenState.loading && state != ScreenState.siteAuth)
             {
                 NextNotify();
             }
