@@ -940,8 +940,7 @@ namespace CALVENEX.Visual
             if (email != null && email.Length > 0 && email.Contains("@"))
             {
                 ClientManager.SetEmail(email);
-                var message = LanguageManager.GetString(262);
-                AddNotify(message);
+                AddNotify(LanguageManager.GetString(262));
             }
             emailInputField.text = string.Empty;
         }
@@ -1779,8 +1778,7 @@ namespace CALVENEX.Visual
                         else
                         {
                             Logger.Log("UIManager: disconnect from table, but not connect to server. Showing reconnect.");
-                            var str = LanguageManager.GetString(149);
-                            AddNotify(str, NotifyType.reconnect);
+                            AddNotify(LanguageManager.GetString(149), NotifyType.reconnect);
                         }
                     }
                 }
@@ -1789,16 +1787,14 @@ namespace CALVENEX.Visual
             {
                 if (!ClientManager.connected)
                 {
-                    var str2 = LanguageManager.GetString(149);
-                    AddNotify(str2, NotifyType.reconnect);
+                    AddNotify(LanguageManager.GetString(149), NotifyType.reconnect);
                 }
             }
         }
 
         private void OnSuccessReward()
         {
-            var str = LanguageManager.GetString(141);
-            AddNotify(str);
+            AddNotify(LanguageManager.GetString(141));
         }
 
         private void OnAppBonus(AppBonus bonus)
@@ -1861,8 +1857,7 @@ namespace CALVENEX.Visual
                                 CoreManager.UpdateProfile();
                                 stringID = 70;
                                 successTransaction = true;
-                                var str = LanguageManager.GetString(stringID);
-                                AddNotify(str);
+                                AddNotify(LanguageManager.GetString(stringID));
                             }
                             else
                             {
@@ -2003,10 +1998,9 @@ namespace CALVENEX.Visual
         /// </summary>
         private void RefreshBonusButton()
         {
-            var flag = false;
             for (var i = 0; i < bonusButtons.Length; ++i)
             {
-                bonusButtons[i].SetActive(flag);
+                bonusButtons[i].SetActive(false);
             }
         }
 
