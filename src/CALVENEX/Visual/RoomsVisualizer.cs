@@ -119,10 +119,10 @@ namespace CALVENEX.Visual
             spawned.Clear();
             if (transform.childCount > 0)
             {
-                PoolObject[] f = GetComponentsInChildren<PoolObject>();
-                for (int j = 0; j < f.Length; j++)
+                PoolObject[] children = GetComponentsInChildren<PoolObject>();
+                for (int j = 0; j < children.Length; j++)
                 {
-                    Destroy(f[j].gameObject);
+                    Destroy(children[j].gameObject);
                 }
             }
         }
@@ -137,9 +137,9 @@ namespace CALVENEX.Visual
         /// <summary>
         /// Forwards a room click to the inspector-assigned event.
         /// </summary>
-        private void OnClick(Room button)
+        private void OnClick(Room room)
         {
-            onClick.Invoke(button);
+            onClick.Invoke(room);
         }
     }
 }
