@@ -400,19 +400,19 @@ namespace CALVENEX.Visual
                 rootGraphic.SetActive(true);
 
             int posIndex = AziPlayerPlacement.TransformIndex(index);
-            PlayerDummy visual = AziPlayerPlacement.dummies[posIndex];
+            PlayerDummy dummy = AziPlayerPlacement.dummies[posIndex];
 
-            player.transform.position = visual.playerPos;
-            bet.localPosition = new Vector3(visual.betPos.x, visual.betPos.y, bet.localPosition.z);
-            hand.localPosition = new Vector3(visual.handPos.x, visual.handPos.y, hand.localPosition.z);
-            hand.localEulerAngles = new Vector3(0, 0, visual.handRot);
-            bribeOne.localPosition = new Vector3(visual.bribeOnePos.x, visual.bribeOnePos.y, bribeOne.localPosition.z);
-            bribeTwo.localPosition = new Vector3(visual.bribeTwoPos.x, visual.bribeTwoPos.y, bribeTwo.localPosition.z);
+            player.transform.position = dummy.playerPos;
+            bet.localPosition = new Vector3(dummy.betPos.x, dummy.betPos.y, bet.localPosition.z);
+            hand.localPosition = new Vector3(dummy.handPos.x, dummy.handPos.y, hand.localPosition.z);
+            hand.localEulerAngles = new Vector3(0, 0, dummy.handRot);
+            bribeOne.localPosition = new Vector3(dummy.bribeOnePos.x, dummy.bribeOnePos.y, bribeOne.localPosition.z);
+            bribeTwo.localPosition = new Vector3(dummy.bribeTwoPos.x, dummy.bribeTwoPos.y, bribeTwo.localPosition.z);
 
             // Stays at zero if the dummy's side is neither left nor right.
             Vector2 messagePos = Vector3.zero;
 
-            switch (visual.messageSide)
+            switch (dummy.messageSide)
             {
                 case (HorizontalSide.left):
                     messagePos = leftMessagePos;
