@@ -102,8 +102,7 @@ namespace CALVENEX.Visual
                 {
                     // Pooled objects keep earlier transforms, so parent and scale are reset on
                     // each reuse.
-                    GameObject prefab = PoolManager.Get(prefabId).gameObject;
-                    GiftShopItem item = prefab.GetComponent<GiftShopItem>();
+                    GiftShopItem item = PoolManager.Get(prefabId).gameObject.GetComponent<GiftShopItem>();
                     item.transform.SetParent(itemParent, false);
                     item.transform.localScale = Vector3.one;
                     item.gift = AchievmentsManager.gifts[i];

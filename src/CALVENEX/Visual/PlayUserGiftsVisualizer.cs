@@ -32,8 +32,7 @@ namespace CALVENEX.Visual
                 // Gifts whose sprite link does not resolve to a sprite are skipped, so the shown
                 // list can be shorter than gifts.
                 if (sprt == null || sprt.sprite == null) continue;
-                GameObject obj = PoolManager.Get(prefabId).gameObject;
-                UserGiftItem itm = obj.GetComponent<UserGiftItem>();
+                UserGiftItem itm = PoolManager.Get(prefabId).gameObject.GetComponent<UserGiftItem>();
                 // Passing false keeps the pooled item's local layout instead of preserving its
                 // world position under the new parent.
                 itm.transform.SetParent(itemParent, false);
