@@ -384,7 +384,7 @@ namespace CALVENEX.Visual
                 && value != ScreenState.createTable && value != ScreenState.changeName && value != ScreenState.email &&
                 value != ScreenState.loading && value != ScreenState.changeName && value != ScreenState.exit &&
                 value != ScreenState.passwordEnter
-                && state != 0 && state != ScreenState.loading && state != ScreenState.siteAuth)
+                && state != ScreenState.auth && state != ScreenState.loading && state != ScreenState.siteAuth)
             {
                 NextNotify();
             }
@@ -543,15 +543,15 @@ namespace CALVENEX.Visual
             var error = CoreManager.CanEnterToRoom(tableToInvite.bet, out betMod);
             if (error == 0 || DebugParameters.ignoreChipsLimit)
             {
-                CoreManager.AcceptInviteToTable(tableToInvite, delegate(EnterTableError obj)
+                CoreManager.AcceptInviteToTable(tableToInvite, delegate(EnterTableError result)
                 {
-                    if (obj != EnterTableError.none)
+                    if (result != EnterTableError.none)
                     {
                         // Maps each server refusal to a localized string id. Any reason not listed
                         // falls back to 61. This table also includes banned and minorVersion. The
                         // plain table-click and password paths each list a slightly different set.
                         var stringID = 0;
-                        switch (obj)
+                        switch (result)
                         {
                             case EnterTableError.notEnoughChips:
                                 stringID = 59;
@@ -722,10 +722,10 @@ namespace CALVENEX.Visual
                             }
                             else
                             {
-                                SocialManager.Authenticate(delegate(bool x)
+                                SocialManager.Authenticate(delegate(bool success)
                                 {
-                                    Logger.Log("UIManager: auth result:" + x);
-                                    if (x)
+                                    Logger.Log("UIManager: auth result:" + success);
+                                    if (success)
                                     {
                                         AuthGameService();
                                     }
@@ -935,13 +935,12 @@ namespace CALVENEX.Visual
         /// </summary>
         public void SetEmail()
         {
-            var s = emailInputField.text;
+            var email = emailInputField.text;
             SetState(ScreenState.bonus);
-            if (s != null && s.Length > 0 && s.Contains("@"))
+            if (email != null && email.Length > 0 && email.Contains("@"))
             {
-                ClientManager.SetEmail(s);
-                var message = LanguageManager.GetString(262);
-                AddNotify(message);
+                ClientManager.SetEmail(email);
+                AddNotify(LanguageManager.GetString(262));
             }
             emailInputField.text = string.Empty;
         }
@@ -1014,12 +1013,12 @@ namespace CALVENEX.Visual
                 else
                 {
                     GetStateCanvasGroup(state).interactable = false;
-                    CoreManager.EnterToTable(table, delegate(EnterTableError obj)
+                    CoreManager.EnterToTable(table, delegate(EnterTableError result)
                     {
-                        if (obj != EnterTableError.none)
+                        if (result != EnterTableError.none)
                         {
                             var stringID = 0;
-                            switch (obj)
+                            switch (result)
                             {
                                 case EnterTableError.notEnoughChips:
                                     stringID = 59;
@@ -1099,12 +1098,12 @@ namespace CALVENEX.Visual
             else
             {
                 clickTable.password = tablePasswordField.text;
-                CoreManager.EnterToTable(clickTable, delegate(EnterTableError obj)
+                CoreManager.EnterToTable(clickTable, delegate(EnterTableError result)
                 {
-                    if (obj != EnterTableError.none)
+                    if (result != EnterTableError.none)
                     {
                         var stringID = 0;
-                        switch (obj)
+                        switch (result)
                         {
                             case EnterTableError.notEnoughChips:
                                 stringID = 59;
@@ -1190,12 +1189,12 @@ namespace CALVENEX.Visual
                 if (error == 0 || DebugParameters.ignoreChipsLimit)
                 {
                     GetStateCanvasGroup(state).interactable = false;
-                    CoreManager.CreateTable(tableCreator.value, delegate(CreateTableError x)
+                    CoreManager.CreateTable(tableCreator.value, delegate(CreateTableError result)
                     {
-                        if (x != CreateTableError.none)
+                        if (result != CreateTableError.none)
                         {
                             var stringID = 0;
-                            switch (x)
+                            switch (result)
                             {
                                 case CreateTableError.notEnough:
                                     stringID = 64;
@@ -1367,10 +1366,10 @@ namespace CALVENEX.Visual
         /// </summary>
         public void Turn()
         {
-            var b = betSlider.intValue;
+            var bet = betSlider.intValue;
             if (CanCallCmd())
             {
-                AziPlayer.localPlayer.CmdTurn(b);
+                AziPlayer.localPlayer.CmdTurn(bet);
             }
         }
 
@@ -1384,10 +1383,10 @@ namespace CALVENEX.Visual
 
         public void Raise()
         {
-            var b = betSlider.intValue;
+            var bet = betSlider.intValue;
             if (CanCallCmd())
             {
-                AziPlayer.localPlayer.CmdRaise(b);
+                AziPlayer.localPlayer.CmdRaise(bet);
             }
         }
 
@@ -1779,8 +1778,7 @@ namespace CALVENEX.Visual
                         else
                         {
                             Logger.Log("UIManager: disconnect from table, but not connect to server. Showing reconnect.");
-                            var str = LanguageManager.GetString(149);
-                            AddNotify(str, NotifyType.reconnect);
+                            AddNotify(LanguageManager.GetString(149), NotifyType.reconnect);
                         }
                     }
                 }
@@ -1789,16 +1787,14 @@ namespace CALVENEX.Visual
             {
                 if (!ClientManager.connected)
                 {
-                    var str2 = LanguageManager.GetString(149);
-                    AddNotify(str2, NotifyType.reconnect);
+                    AddNotify(LanguageManager.GetString(149), NotifyType.reconnect);
                 }
             }
         }
 
         private void OnSuccessReward()
         {
-            var str = LanguageManager.GetString(141);
-            AddNotify(str);
+            AddNotify(LanguageManager.GetString(141));
         }
 
         private void OnAppBonus(AppBonus bonus)
@@ -1861,8 +1857,7 @@ namespace CALVENEX.Visual
                                 CoreManager.UpdateProfile();
                                 stringID = 70;
                                 successTransaction = true;
-                                var str = LanguageManager.GetString(stringID);
-                                AddNotify(str);
+                                AddNotify(LanguageManager.GetString(stringID));
                             }
                             else
                             {
@@ -1896,14 +1891,14 @@ namespace CALVENEX.Visual
 
         private void RefreshAvatar()
         {
-            var spriteLink = AssetManager.GetSpriteLink(CoreManager.profile.avatar);
-            if (spriteLink != null)
+            var sprite = AssetManager.GetSpriteLink(CoreManager.profile.avatar);
+            if (sprite != null)
             {
                 for (var i = 0; i < playerInfos.Length; ++i)
                 {
                     if (playerInfos[i].playerAvatar != null)
                     {
-                        playerInfos[i].playerAvatar.sprite = spriteLink;
+                        playerInfos[i].playerAvatar.sprite = sprite;
                     }
                 }
             }
@@ -2003,10 +1998,9 @@ namespace CALVENEX.Visual
         /// </summary>
         private void RefreshBonusButton()
         {
-            var flag = false;
             for (var i = 0; i < bonusButtons.Length; ++i)
             {
-                bonusButtons[i].SetActive(flag);
+                bonusButtons[i].SetActive(false);
             }
         }
 
@@ -2685,14 +2679,14 @@ namespace CALVENEX.Visual
             engToggle.group = null;
             if (PlayerPrefs.HasKey(langKey))
             {
-                var a = PlayerPrefs.GetString(langKey);
-                if (a.Equals("english"))
+                var savedLanguage = PlayerPrefs.GetString(langKey);
+                if (savedLanguage.Equals("english"))
                 {
                     LanguageManager.currentLanguage = Language.english;
                 }
                 else
                 {
-                    if (a.Equals("russian"))
+                    if (savedLanguage.Equals("russian"))
                     {
                         LanguageManager.currentLanguage = Language.russian;
                     }
