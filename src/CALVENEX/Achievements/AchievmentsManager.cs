@@ -345,8 +345,8 @@ namespace CALVENEX.Achievements
                         AppBonus bonus = new AppBonus();
                         bonus.bundleId = achieves[i].androidId;
                         bonus.id = achieves[i].id;
-                        // Language 0 selects the English description, any other the Russian one.
-                        bonus.name = (int)LanguageManager.currentLanguage == 0 ? achieves[i].descriptionEng : achieves[i].descriptionRus;
+                        // English selects the English description, any other language the Russian one.
+                        bonus.name = LanguageManager.currentLanguage == Language.english ? achieves[i].descriptionEng : achieves[i].descriptionRus;
                         bonus.sprite = AssetSystem.AssetManager.GetSpriteLink(achieves[i].appImageLink);
                         bonus.SetUrls(achieves[i].googlePlayLink, achieves[i].appStoreLink);
                         allApps.Add(bonus);
@@ -382,9 +382,9 @@ namespace CALVENEX.Achievements
                 if(ach != null)
                 {
                     a = LanguageManager.GetString(203) + " ";
-                    // Type 0 picks string 204, any other type 205.
-                    a += LanguageManager.GetString((int)ach.type == 0 ? 204 : 205);
-                    a += ((int)LanguageManager.currentLanguage == 0 ? ach.descriptionEng : ach.descriptionRus) + ".";
+                    // A plain achievement picks string 204, any other type 205.
+                    a += LanguageManager.GetString(ach.type == AchieveType.achieve ? 204 : 205);
+                    a += (LanguageManager.currentLanguage == Language.english ? ach.descriptionEng : ach.descriptionRus) + ".";
                     // Reward text depends on which rewards are positive; e.g. chips 500 and aziks
                     // 0 appends string 207 with {0} replaced by "500". With neither, no reward
                     // text is added.
