@@ -373,7 +373,7 @@ namespace CALVENEX.Achievements
             #region unread
             // Unread notices replace any not yet collected by GetUnread.
             unreadNotify.Clear();
-            string a = string.Empty;
+            string text = string.Empty;
             AziJsonParser.ParseIntList(unread, out tempAchIds);
 
             for (int i = 0; i < tempAchIds.Count; i++)
@@ -381,31 +381,31 @@ namespace CALVENEX.Achievements
                 ach = achieves.Find(x => x.id == tempAchIds[i]);
                 if(ach != null)
                 {
-                    a = LanguageManager.GetString(203) + " ";
+                    text = LanguageManager.GetString(203) + " ";
                     // A plain achievement picks string 204, any other type 205.
-                    a += LanguageManager.GetString(ach.type == AchieveType.achieve ? 204 : 205);
-                    a += (LanguageManager.currentLanguage == Language.english ? ach.descriptionEng : ach.descriptionRus) + ".";
+                    text += LanguageManager.GetString(ach.type == AchieveType.achieve ? 204 : 205);
+                    text += (LanguageManager.currentLanguage == Language.english ? ach.descriptionEng : ach.descriptionRus) + ".";
                     // Reward text depends on which rewards are positive; e.g. chips 500 and aziks
                     // 0 appends string 207 with {0} replaced by "500". With neither, no reward
                     // text is added.
                     if (ach.chips > 0L && ach.aziks > 0L)
                     {
-                        a += " " + LanguageManager.GetString(206);
-                        a = a.Replace("{0}", ach.chips.ToString());
-                        a = a.Replace("{1}", ach.aziks.ToString());
+                        text += " " + LanguageManager.GetString(206);
+                        text = text.Replace("{0}", ach.chips.ToString());
+                        text = text.Replace("{1}", ach.aziks.ToString());
                     }
                     else if (ach.chips > 0L)
                     {
-                        a += " " + LanguageManager.GetString(207);
-                        a = a.Replace("{0}", ach.chips.ToString());
+                        text += " " + LanguageManager.GetString(207);
+                        text = text.Replace("{0}", ach.chips.ToString());
                     }
                     else if (ach.aziks > 0L)
                     {
-                        a += " " + LanguageManager.GetString(208);
-                        a = a.Replace("{0}", ach.aziks.ToString());
+                        text += " " + LanguageManager.GetString(208);
+                        text = text.Replace("{0}", ach.aziks.ToString());
                     }
                     // Ids 301 to 307 are shown as premium notices; all others are common.
-                    unreadNotify.Add(new Notify(a, ach.id > 300 && ach.id < 308 ? NotifyType.Premium : NotifyType.Common));
+                    unreadNotify.Add(new Notify(text, ach.id > 300 && ach.id < 308 ? NotifyType.Premium : NotifyType.Common));
                 }
             }
             #endregion
