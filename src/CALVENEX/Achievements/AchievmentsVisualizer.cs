@@ -86,8 +86,7 @@ namespace CALVENEX.Achievements
 
         void Spawn (Sprite sprite)
         {
-            System.Object obj = PoolManager.Get(prefabId);
-            GameObject go = ((Component)obj).gameObject;
+            GameObject go = PoolManager.Get(prefabId).gameObject;
             go.transform.SetParent(itemParent, false);
             go.transform.localScale = Vector3.one;
             go.GetComponent<AchievmentItem>().sprite = sprite;
