@@ -210,8 +210,7 @@ namespace CALVENEX.AssetSystem
         public static string GetId(string s)
         {
             int lastIndex = s.LastIndexOf("/");
-            var result = s.Remove(0, lastIndex + 1);
-            return result;
+            return s.Remove(0, lastIndex + 1);
         }
     }
 }
