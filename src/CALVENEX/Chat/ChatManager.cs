@@ -146,8 +146,7 @@ namespace CALVENEX.Chat
 								// Only messages under 10 seconds old raise the table bubble, so
 								// history loaded on joining stays quiet.
 								if(unix - msg[i].dateCreate < 10 && onTableMessage != null) {
-									string temp = GetTextFromTemplate(msg[i].text.StringToInt());
-									onTableMessage(msg[i].sender, temp);
+									onTableMessage(msg[i].sender, GetTextFromTemplate(msg[i].text.StringToInt()));
 								}
 							}
 
