@@ -802,14 +802,14 @@ namespace CALVENEX.Networking {
 		}
 		
 		/// <summary>
-		/// Field names are swapped on purpose: "unread" becomes bonusAll, and it is passed second.
+		/// The unread ids are passed second, after the user's achievements.
 		/// </summary>
 		static void OnBonus(Packet packet) {
-			string bonusAll = packet.GetString("unread");
-			string bonusAchieves = packet.GetString("user_achieves");
+			string unread = packet.GetString("unread");
+			string userAchieves = packet.GetString("user_achieves");
 			
 			if(onBonus != null) {
-				onBonus(bonusAchieves, bonusAll);
+				onBonus(userAchieves, unread);
 			}
 		}
 		
