@@ -883,7 +883,7 @@ namespace CALVENEX.Networking {
 
 			// Codes 1 and 2 stand for success and failure. On failure the message replaces it with
 			// a parsed error.
-			EnterTableError error = new EnterTableError(answer ? 1 : 2);
+			EnterTableError error = new EnterTableError(answer ? EnterTableError.Success : EnterTableError.Error);
 			
 			if (!answer) {
 				error = EnterTableError.ParseEnterTableError(message);
@@ -905,7 +905,7 @@ namespace CALVENEX.Networking {
 
 			// Unlike join, the failure message is not parsed. Callers get only the generic failure
 			// code with the table id and name.
-			CreateTableError error = new CreateTableError(answer ? 1 : 2);
+			CreateTableError error = new CreateTableError(answer ? CreateTableError.Success : CreateTableError.Error);
 			
 			if(onCreateTableFinish != null) {
 				onCreateTableFinish(error, tableID, tableName);
