@@ -130,10 +130,9 @@ namespace CALVENEX.Networking {
 		void WsOnMessage (Queue<ArraySegment<byte>> datas) {
 			while( 0 < datas.Count ) {
 				ArraySegment<byte> segment = datas.Dequeue();
-				byte[] tmp = new byte[segment.Count];
-				Buffer.BlockCopy(segment.Array, segment.Offset, tmp, 0, segment.Count);
-				string str = Encoding.UTF8.GetString(tmp);
-				OnTextMsg( str );
+				byte[] bytes = new byte[segment.Count];
+				Buffer.BlockCopy(segment.Array, segment.Offset, bytes, 0, segment.Count);
+				OnTextMsg( Encoding.UTF8.GetString(bytes) );
 			}
 		}
 
