@@ -52,7 +52,7 @@ namespace Unity
         /// <summary>
         /// Writes the same layout as _WriteArrayInt32_None.
         /// </summary>
-        public static void bgs(NetworkWriter writer, int[] value)
+        public static void WriteArrayInt32(NetworkWriter writer, int[] value)
         {
             if (value == null)
             {
